@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using GARSALIX.Models;
+using GARSALIX.NewPages;
+using GARSALIX.ViewModels;
+using Newtonsoft.Json;
+using Plugin.Connectivity;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using System.Runtime.CompilerServices;
+
+
+namespace GARSALIX.Views
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class Dispatch : global::Xamarin.Forms.ContentPage
+	{
+
+		private bool isTap;
+		string cType;
+		public Dispatch()
+        {
+            InitializeComponent();
+            popup.IsVisible = true;
+            activityIndicator.IsRunning = true;
+        }
+
+        protected override void OnAppearing()
+        {
+
+            GetCart();
+            GetBooking();
+            base.OnAppearing();
+        }
+
+        private async void GetCart()
+        {
+            try
+            {
+                fcart.IsVisible = false;
+                HttpClient httpClient = new HttpClient();
+                var currencyUri = "unid=" + App.pDeviceId;
+
+                Uri historicalUri = new Uri("http://203.0.113.10:5000/getCart.aspx?" + currencyUri);
+                string quoteService = "";
+
+
+
+                quoteService = await httpClient.GetStringAsync(historicalUri);
+
+                List<Dictionary<string, object>> quote = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(quoteService);
+
+                short dbcolor = short.Parse(quote[0]["CNT"].ToString());
+                cart.Text = dbcolor.ToString();
+                if (dbcolor != 0)
+                {
+
+                    fcart.IsVisible = true;
+                }
+                else
+                {
+                    fcart.IsVisible = false;
+                }
+            }
+            catch (Exception ex)
+            {
+              
+            }
+        }
+
+        private async void GetBooking()
+        {
+            try
+            {
+                HttpClient httpClient = new HttpClient();
+                var currencyUri = "unid=" + App.pDeviceId;
+                currencyUri += "&type=D";
+                currencyUri += "&option=summary";
+                currencyUri += "&cnd=";
+
+                Uri historicalUri = new Uri("http://203.0.113.10:5000/getBooking.aspx?" + currencyUri);
+                string quoteService = "";
+
+
+
+                quoteService = await httpClient.GetStringAsync(historicalUri);
+
+                List<OrderDet> StockItems = JsonConvert.DeserializeObject<List<OrderDet>>(quoteService);
+                if (StockItems.LongCount() != 0)
+                {
+                    lstBook.ItemsSource = StockItems;
+                    lstBook.IsVisible = true;
+                    nocart.IsVisible = false;
+                }
+                else
+                {
+                    lstBook.IsVisible = false;
+                    nocart.IsVisible = true;
+                }
+
+            }
+            catch (Exception ex)
+            {
+               
+            }
+            popup.IsVisible = false;
+            activityIndicator.IsRunning = false;
+        }
+
+        private void Back_Tapped(object sender, EventArgs e)
+        {
+            if (isTap)
+                return;
+            isTap = true;
+            GoBack();
+            isTap = false;
+        }
+        private void GoBack()
+        {
+            Application.Current.MainPage = new AppShell();
+        }
+
+
+        private async void Cart_Clicked(object sender, EventArgs e)
+        {
+            if (isTap)
+                return;
+            isTap = true;
+            await Navigation.PushAsync(new Cart(), false);
+            isTap = false;
+
+        }
+
+        
+        private async void LstBook_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            if (isTap)
+                return;
+            isTap = true;
+            OrderDet tappedItem = e.Item as OrderDet;
+            await Navigation.PushAsync(new DispatchDetail((int)tappedItem.ORDNO));
+            isTap = false;
+        }
+
+         protected override bool OnBackButtonPressed()
+        {
+            Application.Current.MainPage = new AppShell();
+            return true;
+        }
+    }
+}
