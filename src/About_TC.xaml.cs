@@ -39,7 +39,7 @@ namespace GARSALIX.Views
                 fcart.IsVisible = false;
                 HttpClient client = new HttpClient();
                 string parms = "unid="+App.pDeviceId;
-                var response = await client.GetStringAsync(App.serviceUrl + "getCart.aspx?" + parms);
+                var response = await client.GetStringAsync(App.pUrl + "getCart.aspx?" + parms);
                 List<Dictionary<string, object>> list = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
                 // Int16.Parse throws above 32767, and an empty list throws on [0]; both end in the
                 // catch with the badge hidden.
@@ -68,7 +68,7 @@ namespace GARSALIX.Views
                 HttpClient client = new HttpClient();
                 // Any cType other than "A", including null from the parameterless constructor,
                 // loads the terms page.
-                var response = await client.GetStringAsync(App.serviceUrl + (cType == "A"?"AboutUs":"TC") +".aspx?");
+                var response = await client.GetStringAsync(App.pUrl + (cType == "A"?"AboutUs":"TC") +".aspx?");
                 List<Dictionary<string, object>> list = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
                 // Replaces the constructor's title with the server subject; on failure the
                 // constructor text stays.

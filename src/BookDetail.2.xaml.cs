@@ -10,7 +10,6 @@ using FFImageLoading.Forms;
 
 namespace GARSALIX.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BookDetail : ContentPage
     {
         Label title1;
@@ -22,37 +21,6 @@ namespace GARSALIX.Views
         Frame nocart;
         ContentView popup;
         ActivityIndicator activityIndicator;
-
-        /// <summary>
-        /// InitializeComponent must run first, because it creates every control the rest of the
-        /// constructor and API() use.
-        /// </summary>
-        public BookDetail()
-        {
-            InitializeComponent();
-            title1.SetValue(Shell.TabBarIsVisibleProperty, false);
-
-            if (DataStore.CartCount()>0)
-            {
-                nocart.IsVisible = false;
-                fcart.IsVisible = true;
-                cart.Text = DataStore.CartCount().ToString();
-
-            } 
-            else
-            {
-                nocart.IsVisible = false;
-                fcart.IsVisible = true;
-                cart.Text = DataStore.CartCount().ToString();
-            }
-
-            // Preferences.Get returns null for a missing key, and C# concatenates null as empty
-            // text, so missing values still show the ", " separator.
-            username.Text = Preferences.Get("Username", null) + ", " + Preferences.Get("Address", null);
-            billdate.Text = "On " + Preferences.Get("Booking_Date", null);
-
-            API();
-        }
 
         void InitializeComponent()
         {
@@ -182,7 +150,7 @@ namespace GARSALIX.Views
                 HasUnevenRows = true,
                 SeparatorVisibility = SeparatorVisibility.None,
                 Footer = "",
-                ItemTemplate = new DataTemplate(LoadBookTemplate)
+                ItemTemplate = new DataTemplate(CreateProductCell)
             };
 
             var noBookingLabel = new Label
@@ -260,96 +228,5 @@ namespace GARSALIX.Views
             Content = root;
         }
 
-        void Cart_Clicked(object sender, System.EventArgs e)
-        {
-            var TabBarPage = Shell.Current.CurrentItem;
-            // The cart is taken to be the second tab (index 1) of the current Shell item;
-            // Home_Clicked uses index 0.
-            TabBarPage.CurrentItem = TabBarPage.Items[1];
-        }
-
-        void Home_Clicked(object sender, System.EventArgs e)
-        {
-            var TabBarPage = Shell.Current.CurrentItem;
-            TabBarPage.CurrentItem = TabBarPage.Items[0];
-        }
-       
-        /// <summary>
-        /// This is async void, so the constructor starts the load without waiting for it. The grey
-        /// overlay covers the page until the request returns.
-        /// </summary>
-        async void API()
-        {
-
-            ObservableCollection<BookingDetail> BookDetList = new ObservableCollection<BookingDetail>();
-            activityIndicator.IsRunning = true;
-            popup.IsVisible = true;
-            var client = new HttpClient();
-
-            var response = await client.GetAsync(Constants.BookDetail + "?mr_van=" + Preferences.Get("Van_Id", null));
-            // The overlay is hidden before the status check, so it also clears on a non-success
-            // response, which leaves the list empty.
-            activityIndicator.IsRunning = false;
-            popup.IsVisible = false;
-
-            if (response.IsSuccessStatusCode)
-            {
-                var result = await response.Content.ReadAsStringAsync();
-                BookDetList = JsonConvert.DeserializeObject<ObservableCollection<BookingDetail>>(result);
-
-                if (BookDetList.Count > 0)
-                {
-                    lstBook.ItemsSource = BookDetList;
-                    var viewMoreTapGestureRecognizer = new TapGestureRecognizer();
-                    viewMoreTapGestureRecognizer.Tapped += OnViewMoreTapped;
-                    lstBook.GestureRecognizers.Add(viewMoreTapGestureRecognizer);
-
-                }
-                else
-                {
-                    // An empty result shows the "No Booking Details available" frame instead of
-                    // the list.
-                    nocart.IsVisible = true;
-                }
-            }
-        }
-
-        /// <summary>
-        /// The tapped label's AutomationId carries the booking id. Expanded is toggled on its
-        /// binding context.
-        /// </summary>
-        void OnViewMoreTapped(object sender, EventArgs e)
-        {
-            int cat_id = Convert.ToInt32(((Label)sender).AutomationId);
-            var images = sender as BindableObject;
-            var viewMore = images.BindingContext as SingleValueArea;
-            if (viewMore == null)
-            {
-                return;
-            }
-
-            viewMore.Expanded = !viewMore.Expanded;
-            // Pdd follows the new Expanded value on every booking with that bk_id, so entries
-            // sharing an id expand and collapse together.
-            if (viewMore.Expanded == true)
-            {
-                var temp = lstBook.ItemsSource as ObservableCollection<BookingDetail>;
-
-                foreach (var t in temp.Where(x => x.bk_id == cat_id))
-                {
-                    t.Pdd = true;
-                }
-            }
-            else
-            {
-                var temp = lstBook.ItemsSource as ObservableCollection<BookingDetail>;
-
-                foreach (var t in temp.Where(x => x.bk_id == cat_id))
-                {
-                    t.Pdd = false;
-                }
-            }
-
-        }
     }
 }

@@ -1,5 +1,4 @@
 using GARSALIX.Models;
-using GARSALIX.ViewModels;
 using FFImageLoading.Forms;
 using System;
 using Xamarin.Forms;
@@ -7,17 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace GARSALIX.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BookDetail : ContentPage
     {
-        public BookDetail()
-        {
-            InitializeComponent();
-
-            // Each construction of the page gets its own fresh view model.
-            this.BindingContext = new WishlistViewModel();
-        }
-
         /// <summary>
         /// Looks in the page's own resources first, then in the application's. A key missing from
         /// both makes the application indexer throw KeyNotFoundException rather than return null.

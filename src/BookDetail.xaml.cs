@@ -65,7 +65,7 @@ namespace GARSALIX.Views
                 var client = new HttpClient();
                 string Param = "unid=" + App.pDeviceId;
 
-                var content = await client.GetStringAsync("http://203.0.113.10:5000/getCart.aspx?" + Param);
+                var content = await client.GetStringAsync(App.pUrl + "getCart.aspx?" + Param);
 
                 List<Dictionary<string, object>> dataList = JsonConvert.DeserializeObject <List<Dictionary<string, object>>>(content);
 
@@ -98,7 +98,7 @@ namespace GARSALIX.Views
                 Param = Param + "&option=details";
                 Param = Param + "&cnd=" + cOrd.ToString();
 
-                var content = await client.GetStringAsync("http://203.0.113.10:5000/getBooking.aspx?" + Param);
+                var content = await client.GetStringAsync(App.pUrl + "getBooking.aspx?" + Param);
 
                 List<OrderDet> dataList = JsonConvert.DeserializeObject<List<OrderDet>>(content);
 

@@ -54,7 +54,7 @@ namespace GARSALIX.Views
                 HttpClient client = new HttpClient();
                 var str = "unid=" + App.pDeviceId;
 
-                var json = await client.GetStringAsync("http://203.0.113.10:5000/getCart.aspx?" + str);
+                var json = await client.GetStringAsync(App.pUrl + "getCart.aspx?" + str);
 
                 List<Dictionary<String, Object>> arrList = JsonConvert.DeserializeObject<List<Dictionary<String, Object>>>(json);
                 var cnt = Int16.Parse(arrList[0]["CNT"].ToString());
@@ -85,7 +85,7 @@ namespace GARSALIX.Views
                 str += "&option=summary";
                 str += "&cnd=";
 
-                var url = "http://203.0.113.10:5000/getBooking.aspx?" + str;
+                var url = App.pUrl + "getBooking.aspx?" + str;
                 var json = await client.GetStringAsync(url);
 
                 List<OrderDet> arrList = JsonConvert.DeserializeObject<List<OrderDet>>(json);

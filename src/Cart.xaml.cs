@@ -1,4 +1,10 @@
+using GARSALIX.Models;
+using GARSALIX.Services;
+using Newtonsoft.Json;
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
 using FFImageLoading.Cache;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
@@ -7,6 +13,210 @@ namespace GARSALIX.Views
 {
     public partial class Cart : ContentPage
     {
+        bool isTap;
+        HttpClient _client = new HttpClient();
+
+        public Cart()
+        {
+            InitializeComponent();
+            popup.IsVisible = true;
+            activityIndicator.IsRunning = true;
+            Shell.SetBackButtonBehavior(this, new BackButtonBehavior
+            {
+                Command = new Command(() =>
+                {
+                    GoBack();
+                })
+            });
+        }
+
+        protected override void OnAppearing()
+        {
+            GetCart();
+            base.OnAppearing();
+        }
+
+        private async void GetCart()
+        {
+            try
+            {
+                popup.IsVisible = true;
+                activityIndicator.IsRunning = true;
+                var data = "unid=" + App.pDeviceId + "&option=details";
+                var response = await _client.GetStringAsync(App.pUrl + "getCart.aspx?" + data);
+                List<OrderDet> lines = JsonConvert.DeserializeObject<List<OrderDet>>(response) ?? new List<OrderDet>();
+                cartView.ItemsSource = lines;
+                totcnt.Text = lines.Count.ToString();
+                stotbox.Text = lines.Sum(c => c.QTY).ToString("0.##");
+                stotqty.Text = lines.Sum(c => c.QUANTITY).ToString("0.##");
+                cartView.IsVisible = lines.Count != 0;
+                checkout.IsVisible = lines.Count != 0;
+                nocart.IsVisible = lines.Count == 0;
+            }
+            catch (Exception)
+            {
+                if (!App.ChkConnection())
+                    DependencyService.Get<IMessage>().ShortAlert("No Net Connection.");
+            }
+            finally
+            {
+                popup.IsVisible = false;
+                activityIndicator.IsRunning = false;
+            }
+        }
+
+        private void OnMore(object sender, EventArgs e)
+        {
+            OrderDet line = (OrderDet)((Button)sender).CommandParameter;
+            qty.Text = "";
+            prdcode.Text = line.PRD_CODE;
+            prdname.Text = line.PRD_NAME;
+            prd_unit.Text = line.PRD_UNIT;
+            billno.Text = line.BILLNO;
+            rate.Text = line.RATE.ToString();
+            moq.Text = line.MOQ.ToString();
+            boxpcs.Text = line.BOX.ToString("0");
+            tboxpcs.Text = " X " + boxpcs.Text + " " + line.PRD_UNIT;
+            qty.Text = line.QTY.ToString("0");
+            remarks.Text = line.REMARKS;
+            booking.IsVisible = true;
+            qty.Focus();
+        }
+
+        private void Qty_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            int boxc = 0;
+            int boxpcsv = 0;
+            if (!string.IsNullOrWhiteSpace(e.NewTextValue))
+            {
+                int.TryParse(e.NewTextValue, out boxc);
+            }
+            if (!string.IsNullOrWhiteSpace(boxpcs.Text))
+            {
+                boxpcsv = int.Parse(boxpcs.Text);
+            }
+            int total = boxc * boxpcsv;
+            totqty.Text = "=  " + total.ToString("#") + " " + prd_unit.Text;
+        }
+
+        private async void Update_Clicked(object sender, EventArgs e)
+        {
+            var button = (Button)sender;
+            button.IsEnabled = false;
+            if (string.IsNullOrWhiteSpace(qty.Text))
+            {
+                await DisplayAlert(App.pTitle, "Please enter No of Carton.", "Ok");
+                qty.Focus();
+                button.IsEnabled = true;
+                return;
+            }
+            try
+            {
+                var data = "unid=" + App.pDeviceId;
+                data = data + "&billno=" + Uri.EscapeDataString(billno.Text ?? "");
+                data = data + "&box=" + Uri.EscapeDataString(qty.Text.Trim());
+                data = data + "&remarks=" + Uri.EscapeDataString(remarks.Text ?? "");
+                var response = await _client.GetStringAsync(App.pUrl + "UpdateCart.aspx?" + data);
+                var obj = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
+                if (byte.Parse(obj[0]["result"].ToString()) == 1)
+                    DependencyService.Get<IMessage>().ShortAlert("Cart Updated Successfully!");
+                else
+                    DependencyService.Get<IMessage>().ShortAlert("Cart not updated. Please try again.");
+            }
+            catch (Exception)
+            {
+                DependencyService.Get<IMessage>().ShortAlert(App.ChkConnection() ? "Cart not updated. Please try again." : "No Net Connection.");
+            }
+            button.IsEnabled = true;
+            booking.IsVisible = false;
+            GetCart();
+        }
+
+        private async void OnRemove(object sender, EventArgs e)
+        {
+            if (isTap) { return; }
+            isTap = true;
+            OrderDet line = (OrderDet)((Button)sender).CommandParameter;
+            if (await DisplayAlert(App.pTitle, "Remove " + line.PRD_NAME + " from the cart?", "Yes", "No"))
+            {
+                try
+                {
+                    var data = "unid=" + App.pDeviceId + "&billno=" + Uri.EscapeDataString(line.BILLNO ?? "");
+                    var response = await _client.GetStringAsync(App.pUrl + "DeleteCart.aspx?" + data);
+                    var obj = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
+                    if (byte.Parse(obj[0]["result"].ToString()) == 1)
+                        DependencyService.Get<IMessage>().ShortAlert("Item removed from the cart.");
+                    else
+                        DependencyService.Get<IMessage>().ShortAlert("Item not removed. Please try again.");
+                }
+                catch (Exception)
+                {
+                    DependencyService.Get<IMessage>().ShortAlert(App.ChkConnection() ? "Item not removed. Please try again." : "No Net Connection.");
+                }
+                GetCart();
+            }
+            isTap = false;
+        }
+
+        private async void OnCheckout(object sender, EventArgs e)
+        {
+            if (isTap) { return; }
+            isTap = true;
+            if (await DisplayAlert(App.pTitle, "Do you want to confirm the order?", "Yes", "No"))
+            {
+                try
+                {
+                    var response = await _client.GetStringAsync(App.pUrl + "ConfirmOrder.aspx?unid=" + App.pDeviceId);
+                    var obj = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
+                    if (byte.Parse(obj[0]["result"].ToString()) == 1)
+                        DependencyService.Get<IMessage>().ShortAlert("Order No. " + Convert.ToInt32(obj[0]["ORDNO"]) + " placed successfully.");
+                    else
+                        DependencyService.Get<IMessage>().ShortAlert(obj[0]["message"].ToString());
+                }
+                catch (Exception)
+                {
+                    DependencyService.Get<IMessage>().ShortAlert(App.ChkConnection() ? "Order not placed. Please try again." : "No Net Connection.");
+                }
+                GetCart();
+            }
+            isTap = false;
+        }
+
+        private void Close_Clicked(object sender, EventArgs e)
+        {
+            booking.IsVisible = false;
+        }
+
+        private async void GoBack()
+        {
+            if (booking.IsVisible)
+            {
+                booking.IsVisible = false;
+            }
+            else if (Navigation.NavigationStack.Count > 1)
+            {
+                await Navigation.PopAsync();
+            }
+            else
+            {
+                Application.Current.MainPage = new AppShell();
+            }
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            GoBack();
+            return true;
+        }
+
+        private void Home_Clicked(object sender, EventArgs e)
+        {
+            if (isTap) { return; }
+            isTap = true;
+            Application.Current.MainPage = new AppShell();
+            isTap = false;
+        }
+
         private sealed partial class CartItemTemplate
         {
             /// <summary>

@@ -52,7 +52,7 @@ namespace GARSALIX.Views
                 this.fcart.IsVisible = false;
                 HttpClient client = new HttpClient();
                 string myUri = "unid=" + App.pDeviceId;
-                string result = await client.GetStringAsync("http://203.0.113.10:5000/getCart.aspx?" + myUri);
+                string result = await client.GetStringAsync(App.pUrl + "getCart.aspx?" + myUri);
                 var o = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result);
                 var cnt = short.Parse(o[0]["CNT"].ToString());
                 if (cnt != 0)
@@ -76,7 +76,7 @@ namespace GARSALIX.Views
                 HttpClient client = new HttpClient();
                 string myUri = "unid=" + App.pDeviceId;
                 myUri += "&ntype=I";
-                string result = await client.GetStringAsync("http://203.0.113.10:5000/getCategory.aspx?" + myUri);
+                string result = await client.GetStringAsync(App.pUrl + "getCategory.aspx?" + myUri);
                 var o = JsonConvert.DeserializeObject<List<Tables>>(result);
                 _category = new ObservableCollection<Tables>();
                 _category = o.Where(c => c.ORD == 1).ToList();

@@ -52,7 +52,7 @@ namespace GARSALIX.Views
                 fcart.IsVisible = false;
                 HttpClient client = new HttpClient();
                 var v = $"unid={App.pDeviceId}";
-                string json = await client.GetStringAsync($"http://203.0.113.10:5000/getCart.aspx?{v}");
+                string json = await client.GetStringAsync(App.pUrl + $"getCart.aspx?{v}");
                 List<Dictionary<string, object>> response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
                 short CartCount = short.Parse(response[0]["CNT"].ToString());
                 cart.Text = CartCount.ToString();
@@ -76,7 +76,7 @@ namespace GARSALIX.Views
             {
                 HttpClient client = new HttpClient();
                 var v = $"unid={App.pDeviceId}";
-                string json = await client.GetStringAsync($"http://203.0.113.10:5000/getuser.aspx?{v}");
+                string json = await client.GetStringAsync(App.pUrl + $"getuser.aspx?{v}");
                 List<Dictionary<string, object>> response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
                 verify = true;
                 oldno = response[0]["MOBNO"].ToString();
@@ -196,7 +196,7 @@ namespace GARSALIX.Views
                 var v = $"unid={App.pDeviceId}";
                 v += $"&mobverify=1";
                 v += $"&mobno={mobno.Text}";
-                json = await _client.GetStringAsync($"http://203.0.113.10:5000/ResendOtp.aspx?{v}");
+                json = await _client.GetStringAsync(App.pUrl + $"ResendOtp.aspx?{v}");
                 List<Dictionary<string, object>> response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
                 activityIndicator.IsRunning = false;
                 byte result = byte.Parse(response[0]["result"].ToString());
@@ -253,7 +253,7 @@ namespace GARSALIX.Views
         private async void ChkOTP_Clicked(object sender, EventArgs e)
         {
             ((Button)sender).IsEnabled = false;
-            var json = await _client.GetStringAsync($"http://203.0.113.10:5000/chkOtp.aspx?unid={App.pDeviceId}&otp={otp.Text}&mobverify=1");
+            var json = await _client.GetStringAsync(App.pUrl + $"chkOtp.aspx?unid={App.pDeviceId}&otp={otp.Text}&mobverify=1");
             List<Dictionary<string, object>> response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
             byte result = byte.Parse(response[0]["result"].ToString());
             if (result == 1)
@@ -277,7 +277,7 @@ namespace GARSALIX.Views
         private async void Resend_Clicked(object sender, EventArgs e)
         {
             ((Button)sender).IsEnabled = false;
-            var json = await _client.GetStringAsync($"http://203.0.113.10:5000/ResendOtp.aspx?unid={App.pDeviceId}");
+            var json = await _client.GetStringAsync(App.pUrl + $"ResendOtp.aspx?unid={App.pDeviceId}");
             List<Dictionary<string, object>> response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
             byte result = byte.Parse(response[0]["result"].ToString());
             if (result == 1)
@@ -311,7 +311,7 @@ namespace GARSALIX.Views
                 v += $"&username={HttpUtility.UrlEncode(username.Text)}";
                 v += $"&mobno={HttpUtility.UrlEncode(mobno.Text)}";
                 v += $"&dob={dob.Date.ToString("dd/MM/yyyy")}";
-                string c = await client.GetStringAsync($"http://203.0.113.10:5000/UpdateUser.aspx?{v}");
+                string c = await client.GetStringAsync(App.pUrl + $"UpdateUser.aspx?{v}");
                 activityIndicator.IsRunning = false;
                 List<Dictionary<string, object>> result = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(c);
                 if (result[0]["result"].ToString() == "1")

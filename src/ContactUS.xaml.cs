@@ -51,7 +51,7 @@ namespace GARSALIX.Views
 
                 string param = "unid=" + App.pDeviceId;
 
-                var response = await client.GetStringAsync("http://203.0.113.10:5000/getCart.aspx?" + param);
+                var response = await client.GetStringAsync(App.pUrl + "getCart.aspx?" + param);
 
                 var lst = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
 
@@ -82,7 +82,7 @@ namespace GARSALIX.Views
             {
                 var client = new HttpClient();
 
-                var response = await client.GetStringAsync("http://203.0.113.10:5000/getCDet.aspx?unid=" + App.pDeviceId);
+                var response = await client.GetStringAsync(App.pUrl + "getCDet.aspx?unid=" + App.pDeviceId);
 
                 var lst = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
 
@@ -217,7 +217,7 @@ namespace GARSALIX.Views
             {
                 var client = new HttpClient();
 
-                var response = await client.GetStringAsync("http://203.0.113.10:5000/GetDetails.aspx?type=N");
+                var response = await client.GetStringAsync(App.pUrl + "GetDetails.aspx?type=N");
 
                 var lst = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
 

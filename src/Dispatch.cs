@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using GARSALIX.Models;
-using GARSALIX.NewPages;
-using GARSALIX.ViewModels;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
 using Xamarin.Forms;
@@ -43,7 +41,7 @@ namespace GARSALIX.Views
                 HttpClient httpClient = new HttpClient();
                 var currencyUri = "unid=" + App.pDeviceId;
 
-                Uri historicalUri = new Uri("http://203.0.113.10:5000/getCart.aspx?" + currencyUri);
+                Uri historicalUri = new Uri(App.pUrl + "getCart.aspx?" + currencyUri);
                 string quoteService = "";
 
 
@@ -80,7 +78,7 @@ namespace GARSALIX.Views
                 currencyUri += "&option=summary";
                 currencyUri += "&cnd=";
 
-                Uri historicalUri = new Uri("http://203.0.113.10:5000/getBooking.aspx?" + currencyUri);
+                Uri historicalUri = new Uri(App.pUrl + "getBooking.aspx?" + currencyUri);
                 string quoteService = "";
 
 

@@ -34,7 +34,7 @@ namespace GARSALIX.Views
                 // fails, because the catch swallows every error.
                 fcart.IsVisible = false;
                 HttpClient client = new HttpClient();
-                string pURL = App.pRequestUrl + "/getCart.aspx?";
+                string pURL = App.pUrl + "/getCart.aspx?";
                 pURL += "unid=" + App.pDeviceId;
                 string pResult = await client.GetStringAsync(pURL);
                 List<Dictionary<string, object>> pResultData = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(pResult);
@@ -67,6 +67,7 @@ namespace GARSALIX.Views
                 new Tables { CCODE = 3, NAME = "Manage Profile", PRD_IMAGE = "profile.png" },
                 new Tables { CCODE = 4, NAME = "Contact", PRD_IMAGE = "contact.png" },
                 new Tables { CCODE = 5, NAME = "Share this App", PRD_IMAGE = "share.png" },
+                new Tables { CCODE = 6, NAME = "Send Feedback", PRD_IMAGE = "feedback.png" },
             };
             lstMenu.ItemsSource = tabMenu;
         }
@@ -94,7 +95,7 @@ namespace GARSALIX.Views
                     try
                     {
                         HttpClient client = new HttpClient();
-                        string pURL = App.pRequestUrl + "/ShareMsg.aspx?";
+                        string pURL = App.pUrl + "/ShareMsg.aspx?";
                         pURL += "unid=" + App.pDeviceId;
                         string pResult = await client.GetStringAsync(pURL);
                         List<Dictionary<string, object>> pResultData = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(pResult);
@@ -113,6 +114,9 @@ namespace GARSALIX.Views
                         DependencyService.Get<IMessage>().ShortAlert("Shared Successfully");
                     }
                     catch (Exception) { }
+                    break;
+                case 6:
+                    sendfdbk.IsVisible = true;
                     break;
             }
             isTap = false;
@@ -154,7 +158,7 @@ namespace GARSALIX.Views
                 try
                 {
                     HttpClient client = new HttpClient();
-                    string pURL = App.pRequestUrl + "//SaveFeedback.aspx?";
+                    string pURL = App.pUrl + "//SaveFeedback.aspx?";
                     pURL += "unid=" + App.pDeviceId;
                     // Escaped so that spaces or '&' in the remarks cannot split the query string.
                     pURL += "&remarks=" + Uri.EscapeDataString(txtRemarks.Text);
@@ -196,7 +200,7 @@ namespace GARSALIX.Views
             try
             {
                 HttpClient client = new HttpClient();
-                string pURL = App.pRequestUrl + "/Logout.aspx?unid=" + App.pDeviceId;
+                string pURL = App.pUrl + "/Logout.aspx?unid=" + App.pDeviceId;
                 string pResult = await client.GetStringAsync(pURL);
                 List<Dictionary<string, object>> pResultData = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(pResult);
                 DependencyService.Get<IMessage>().ShortAlert(pResultData[0]["message"].ToString());

@@ -1,5 +1,4 @@
 using GARSALIX.Models;
-using GARSALIX.ViewModels;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -8,19 +7,13 @@ using GARSALIX.Services;
 using System.Runtime.Serialization.Json;
 using Plugin.Connectivity;
 using PanCardView;
-using PanCardView.Extensions;
 
 using Newtonsoft.Json.Linq;
-using GARSALIX.Helper;
-using GARSALIX.Data.CatalogTemplete;
-using AirbnbHostApp.Masters;
 using Plugin.DeviceInfo;
-using GARSALIX.Data;
 
 using Xamarin.Essentials;
 using FFImageLoading.Forms;
 using System.Net.Http;
-using System.Web.Services;
 
 namespace GARSALIX.Views
 {

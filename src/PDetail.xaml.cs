@@ -234,7 +234,7 @@ namespace GARSALIX.Views
                 this.fcart.IsVisible = false;
                 HttpClient client = new HttpClient();
                 var data = "unid=" + App.pDeviceId;
-                var response = await client.GetStringAsync("http://203.0.113.10:5000/getCart.aspx?" + data);
+                var response = await client.GetStringAsync(App.pUrl + "getCart.aspx?" + data);
                 var obj = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
                 int cnt = short.Parse(obj[0]["CNT"].ToString());
                 if (cnt != 0)
@@ -274,7 +274,7 @@ namespace GARSALIX.Views
                     ProductDet details = _product.ElementAt(cview.SelectedIndex);
                     HttpClient client = new HttpClient();
                     var data = "unid=" + App.pDeviceId + "&prd_code=" + details.PRD_CODE;
-                    var response = await client.GetStringAsync("http://203.0.113.10:5000/chkProduct.aspx?" + data);
+                    var response = await client.GetStringAsync(App.pUrl + "chkProduct.aspx?" + data);
                     var obj = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
                     byte result = byte.Parse(obj[0]["status"].ToString());
                     switch (result)
@@ -341,7 +341,7 @@ namespace GARSALIX.Views
             data = data + "&rate=" + rate.Text;
             data = data + "&prd_code=" + prdcode.Text;
             data = data + "&prd_unit=" + prd_unit.Text;
-            var response = await _client.GetStringAsync("http://203.0.113.10:5000//SaveCart.aspx?" + data);
+            var response = await _client.GetStringAsync(App.pUrl + "/SaveCart.aspx?" + data);
             var obj = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
             byte result = byte.Parse(obj[0]["result"].ToString());
             switch (result)

@@ -55,7 +55,7 @@ namespace GARSALIX.Views
                 fcart.IsVisible = false;
                 var client = new HttpClient();
                 string wcf = "unid=" + App.pDeviceId;
-                var content = await client.GetStringAsync("http://203.0.113.10:5000/getCart.aspx?" + wcf);
+                var content = await client.GetStringAsync(App.pUrl + "getCart.aspx?" + wcf);
                 var cart1 = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);
                 Int16 cnt = Int16.Parse(cart1[0]["CNT"].ToString());
                 if (cnt != 0)
@@ -95,7 +95,7 @@ namespace GARSALIX.Views
                 string wcf = "unid=" + App.pDeviceId;
                 wcf += "&ntype=" + cType;
                 wcf += "&subcatg=" + cCode.ToString();
-                var content = await client.GetStringAsync("http://203.0.113.10:5000/getPrdList.aspx?" + wcf);
+                var content = await client.GetStringAsync(App.pUrl + "getPrdList.aspx?" + wcf);
                 var products = JsonConvert.DeserializeObject<List<ProductDet>>(content);
                 _product = new ObservableCollection<ProductDet>(products);
                 foreach (var item in _product)

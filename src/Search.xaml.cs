@@ -36,7 +36,7 @@ namespace GARSALIX.Views
 
                 string REQUEST_PARAMETERS = "unid=" + App.pDeviceId;
 
-                var uri = new Uri(string.Format("http://203.0.113.10:5000/getCart.aspx?" + REQUEST_PARAMETERS));
+                var uri = new Uri(string.Format(App.pUrl + "getCart.aspx?" + REQUEST_PARAMETERS));
                 var response = await httpClient.GetStringAsync(uri);
 
                 var cnt = short.Parse(JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response)[0]["CNT"].ToString());
@@ -78,7 +78,7 @@ namespace GARSALIX.Views
                 REQUEST_PARAMETERS += "&type=M";
                 REQUEST_PARAMETERS += "&cnd=" + Uri.EscapeDataString(searchText.Text);
 
-                var uri = new Uri(string.Format("http://203.0.113.10:5000/Miscsearch.aspx?" + REQUEST_PARAMETERS));
+                var uri = new Uri(string.Format(App.pUrl + "Miscsearch.aspx?" + REQUEST_PARAMETERS));
                 var response = await httpClient.GetStringAsync(uri);
 
                 List<ProductDet> productDet= JsonConvert.DeserializeObject<List<ProductDet>>(response);

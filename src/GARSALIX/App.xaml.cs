@@ -19,7 +19,7 @@ namespace GARSALIX
         public static string pDeviceId = "", pTitle = "Sample Trading Co", pAppName = "Sample Trading Co", pRegid = "", pApnsid = "";
         public static int pAndroid_Version = 1, piOS_Version = 1, pId = 0;
 
-        public const string pUrl = "http://203.0.113.10:5000/";
+        public static string pUrl = Environment.GetEnvironmentVariable("SERVER_URL") ?? "http://203.0.113.10:5000/";
         public static int screenHeight;
         public static int screenWidth;
 
@@ -41,6 +41,9 @@ namespace GARSALIX
         public App()
         {
             InitializeComponent();
+            // The pages built in code read these fonts as strings: keep this platform's value.
+            Resources["NormalFont"] = (string)(OnPlatform<string>)Resources["NormalFont"];
+            Resources["BoldFont"] = (string)(OnPlatform<string>)Resources["BoldFont"];
             pDeviceId = CrossDeviceInfo.Current.Id;
             App.Current.UserAppTheme = OSAppTheme.Light;
 

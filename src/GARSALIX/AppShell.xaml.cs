@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+
+namespace GARSALIX
+{
+    // The signed-in app: one tab bar whose second tab is the cart.
+    public partial class AppShell : Shell
+    {
+        public AppShell()
+        {
+            InitializeComponent();
+        }
+    }
+}
