@@ -29,7 +29,7 @@ namespace Host
         public bool Closed { get; private set; }
         public UiThread Ui { get; }
 
-        readonly WebApplication server;
+        WebApplication server;
         readonly Capture captured = new Capture();
         readonly TextWriter stdout = Console.Out;
         readonly List<object> alerts = new List<object>();   // AlertArguments or ActionSheetArguments, newest last
@@ -98,9 +98,21 @@ namespace Host
             Ui.Stop();
             Application.ClearCurrent();
             Console.SetOut(stdout);
+            await StopServerAsync();
+        }
+
+        /// <summary>Stops the stand-in server alone (the app's requests then fail, as with no connection).</summary>
+        public async Task StopServerAsync()
+        {
+            if (server == null)
+                return;
             await server.StopAsync();
             await server.DisposeAsync();
+            server = null;
         }
+
+        /// <summary>Starts the stand-in server again on the same port; its state is kept.</summary>
+        public async Task StartServerAsync() => server = (await Server.CompanyServer.StartAsync(new Uri(Url).Port)).App;
 
         public ValueTask DisposeAsync() => new ValueTask(StopAsync());
 
