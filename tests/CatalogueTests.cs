@@ -1,0 +1,93 @@
+using System.Linq;
+using GARSALIX.Models;
+using PanCardView;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Tests
+{
+    // Catalogue and cart tests: reach the shown page, and call a handler whose button the first commit hides.
+    public abstract class ShopTest : AppTest
+    {
+        // The page a user sees now: the Shell's shown page, else the tab shown before signing in.
+        protected Page Shown() => Host.Ui.Invoke(() => Shell.Current?.CurrentPage ?? ((TabbedPage)Application.Current.MainPage).CurrentPage);
+
+        // Calls a handler of the shown page on the UI thread, as its (hidden) button would.
+        protected void Call(Page page, string handler) => Host.Ui.Invoke(() =>
+            page.GetType().GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(page, new object[] { null, System.EventArgs.Empty }));
+    }
+
+    public class CatalogueTests : ShopTest
+    {
+
+        [Fact]
+        public void Browsing_goes_from_categories_through_sub_categories_and_products_to_the_card()
+        {
+            var home = SignIn();
+            Assert.Contains("1. Kitchenware | 05\n2. Stationery | 04\n3. Home Care | 03", home);
+            var found = Do("type Search sTAT");
+            Assert.Contains("1. Stationery | 04", found);
+            Assert.DoesNotContain("Kitchenware", found);
+
+            var subs = Do("row 1");
+            Assert.StartsWith("Stationery", subs);
+            Assert.Contains("1. Pens | 02\n2. Notebooks | 02", subs);
+            subs = Do("type Search NOTE");
+            Assert.Contains("1. Notebooks | 02", subs);
+            Assert.DoesNotContain("Pens", subs);
+
+            var products = Do("row 1");
+            Assert.StartsWith("Notebooks", products);
+            Assert.Contains("1. Long Notebook 172 Pages | Per Carton Pcs : 24 | Unit : pcs\n2. Spiral Notebook A5 | Per Carton Pcs : 36 | Unit : pcs", products);
+            products = Do("type Search spiral");
+            Assert.Contains("1. Spiral Notebook A5", products);
+            Assert.DoesNotContain("Long Notebook", products);
+
+            var card = Do("row 1");
+            Assert.StartsWith("Spiral Notebook A5", card);
+            Assert.Contains("CODE \nP109", card);
+        }
+
+        [Fact]
+        public void The_card_shows_the_product_swipes_to_its_neighbour_and_opens_its_picture()
+        {
+            SignIn();
+            Do("row 1");
+            Do("row 1");
+            var card = Do("row 1");
+            Assert.StartsWith("Round Container 500 ml", card);
+            Assert.Contains("(p101.png)\n1/3\n", card);    // the main picture, IMG1 and IMG2 (IMGYESNO3 is 0)
+            Assert.Contains("Round Container 500 ml\nCODE \nP101\nCATEGORY \nKitchenware\nSUB CATEGORY \nContainers\nPer CArton Qty\n48\nUnit\npcs\n<Book Now>\n1/3", card);
+
+            card = Do("swipe left");
+            Assert.StartsWith("Square Container 1 L\n(back.png)\nSquare Container 1 L", card);
+            Assert.Contains("(p102.png)\n1/2\n", card);
+            Assert.Contains("CODE \nP102", card);
+            Assert.Contains("2/3", card);
+
+            var picture = Do("tap p102.png");
+            Assert.StartsWith("Square Container 1 L", picture);
+            Assert.Equal("p102.png", Host.Ui.Invoke(() => ((PrdImg)((CardsView)Shown().FindByName("cview")).ItemsSource.Cast<object>().Single()).PRD_IMG));
+            Assert.Contains("CODE \nP102", Do("back"));
+        }
+
+        [Fact]
+        public void More_Details_fills_the_specification_and_its_close_button_hides_it()
+        {
+            SignIn();
+            Do("row 2");
+            Do("row 2");
+            Do("row 1");                      // Long Notebook 172 Pages: MOQ 0
+            Call(Shown(), "Button_Clicked");
+            var spec = Do("show");
+            Assert.Contains("Long Notebook 172 Pages\n(cancel.png)\nCODE \nP108\nCATEGORY \nStationery\nSUB CATEGORY \nNotebooks\nMRP \n₹ 50.00\nGST \n12.00 %\nUnit\npcs\nDESCRIPTION\nRuled pages, soft cover.", spec);
+            Assert.DoesNotContain("MOQ", spec);
+            Assert.DoesNotContain("MRP", Do("tap cancel.png"));
+
+            Do("swipe left");                 // Spiral Notebook A5: MOQ 3
+            Call(Shown(), "Button_Clicked");
+            Assert.Contains("GST \n12.00 %\nMOQ\n3\nUnit\npcs", Do("show"));
+        }
+    }
+}
