@@ -36,6 +36,7 @@ namespace Host
         Page root, shown;
         bool stopped;
         static int requests;       // this process's HttpClient requests in flight
+        static long lastAnswer;    // when the last one's answer began (its body is read after that, then its await comes back)
         static bool registered;
 
         PhoneHost(WebApplication server, string url)
@@ -189,7 +190,8 @@ namespace Host
         void Settle()
         {
             var clock = Stopwatch.StartNew();
-            while (!Closed && clock.ElapsedMilliseconds < CapMs && !(Ui.IsQuiet(QuietMs) && Volatile.Read(ref requests) == 0))
+            while (!Closed && clock.ElapsedMilliseconds < CapMs && !(Ui.IsQuiet(QuietMs) && Volatile.Read(ref requests) == 0
+                && Environment.TickCount64 - Volatile.Read(ref lastAnswer) >= QuietMs))
                 Thread.Sleep(10);
         }
 
@@ -353,7 +355,10 @@ namespace Host
                     if (e.Key == "System.Net.Http.HttpRequestOut.Start")
                         Interlocked.Increment(ref requests);
                     else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                    {
+                        Volatile.Write(ref lastAnswer, Environment.TickCount64);
                         Interlocked.Decrement(ref requests);
+                    }
                 }), (name, a, b) => true);
         }));
 
