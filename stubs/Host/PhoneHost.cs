@@ -52,6 +52,10 @@ namespace Host
         {
             if (Current != null)
                 await Current.StopAsync();
+            // The requests' answers come back through pool threads: enough from the start that callers blocked on
+            // commands (and the in-process server) never hold them up while the pool grows.
+            ThreadPool.GetMinThreads(out int workers, out int io);
+            ThreadPool.SetMinThreads(Math.Max(workers, 16), Math.Max(io, 16));
             var (server, url) = await Server.CompanyServer.StartAsync(port);
             Environment.SetEnvironmentVariable("SERVER_URL", url);   // before App's type is first touched
             var host = Current = new PhoneHost(server, url);
