@@ -36,6 +36,7 @@ namespace Host
         Page root, shown;
         bool stopped;
         static int requests;       // this process's HttpClient requests in flight
+        static long lastAnswer;    // when the last one's answer began (its body is read after that, then its await comes back)
         static bool registered;
 
         PhoneHost(WebApplication server, string url)
@@ -51,6 +52,10 @@ namespace Host
         {
             if (Current != null)
                 await Current.StopAsync();
+            // The requests' answers come back through pool threads: enough from the start that callers blocked on
+            // commands (and the in-process server) never hold them up while the pool grows.
+            ThreadPool.GetMinThreads(out int workers, out int io);
+            ThreadPool.SetMinThreads(Math.Max(workers, 16), Math.Max(io, 16));
             var (server, url) = await Server.CompanyServer.StartAsync(port);
             Environment.SetEnvironmentVariable("SERVER_URL", url);   // before App's type is first touched
             var host = Current = new PhoneHost(server, url);
@@ -201,7 +206,8 @@ namespace Host
         void Settle()
         {
             var clock = Stopwatch.StartNew();
-            while (!Closed && clock.ElapsedMilliseconds < CapMs && !(Ui.IsQuiet(QuietMs) && Volatile.Read(ref requests) == 0))
+            while (!Closed && clock.ElapsedMilliseconds < CapMs && !(Ui.IsQuiet(QuietMs) && Volatile.Read(ref requests) == 0
+                && Environment.TickCount64 - Volatile.Read(ref lastAnswer) >= QuietMs))
                 Thread.Sleep(10);
         }
 
@@ -365,7 +371,10 @@ namespace Host
                     if (e.Key == "System.Net.Http.HttpRequestOut.Start")
                         Interlocked.Increment(ref requests);
                     else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                    {
+                        Volatile.Write(ref lastAnswer, Environment.TickCount64);
                         Interlocked.Decrement(ref requests);
+                    }
                 }), (name, a, b) => true);
         }));
 
