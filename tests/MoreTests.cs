@@ -1,0 +1,163 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using GARSALIX;
+using GARSALIX.Services;
+using GARSALIX.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Tests
+{
+    public class MoreTests : AppTest
+    {
+        [Fact]
+        public void More_lists_its_menu_shows_About_Us_and_shares_the_app()
+        {
+            SignIn();
+            var menu = Do("tab More");
+            Assert.Contains("1. About Us\n2. My Cart\n3. Manage Profile\n4. Contact\n5. Share this App\n6. Send Feedback\nVersion : 1\n", menu);
+
+            var about = Do("row 1");
+            Assert.Contains("About Sample Trading Co", about);
+            Assert.Contains("Sample Trading Co supplies kitchenware", about);
+            Do("back");
+
+            var shared = Do("row 5");
+            Assert.Contains("share Order from Sample Trading Co on your phone." + Environment.NewLine + "Ask us for the app: 9876500011\n", shared);
+            Assert.Contains("toast: Shared Successfully", shared);
+        }
+
+        [Fact]
+        public void Send_Feedback_asks_for_text_sends_it_and_closes()
+        {
+            SignIn();
+            Do("tab More");
+            Assert.Contains("Send Feedback\n(cancel.png)\n[txtRemarks: Remarks]\n<Send>", Do("row 6"));
+            var empty = Do("tap Send");
+            Assert.Contains("toast: Please enter some title / Description", empty);
+            Assert.Contains("<Send>", empty);                      // still open
+            Assert.DoesNotContain("<Send>", Do("tap cancel.png"));  // the close button
+            Do("row 6");
+            Assert.DoesNotContain("<Send>", Do("back"));           // back closes it too
+            Assert.Contains("tabs: Home Cart Search Orders Dispatch [More]", Do("show"));
+
+            Do("row 6");
+            Do("type txtRemarks Quick delivery, thanks");
+            var sent = Do("tap Send");
+            Assert.Contains("feedback from Asha (9876543210): Quick delivery, thanks", sent);
+            Assert.Contains("toast: Thanks for your feedback.", sent);
+            Assert.DoesNotContain("<Send>", sent);
+        }
+
+        [Fact]
+        public void Send_Feedback_from_a_guest_device_is_refused()
+        {
+            Host.Ui.Invoke(() =>
+            {
+                var register = ((TabbedPage)Application.Current.MainPage).Children.OfType<Register>().First();
+                typeof(Register).GetMethod("OnSkip", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(register, new object[] { null, EventArgs.Empty });
+            });
+            Assert.Contains("tabs: [Home]", Do("show"));
+            Do("tab More");
+            Do("row 6");
+            Do("type txtRemarks Hello");
+            var sent = Do("tap Send");
+            Assert.Contains("toast: You are not subscribed with us.", sent);
+            Assert.DoesNotContain("feedback from", sent);
+        }
+
+        [Fact]
+        public void Manage_Profile_shows_the_user_and_saves_with_the_same_number()
+        {
+            SignIn();
+            Do("tab More");
+            var profile = Do("row 3");
+            Assert.Contains("[mobno: 9876543210]\n[username: Asha]\n[company: Asha Traders]\nDate of Birth\n[dob: 05/03/1990]", profile);
+            Do("type username Asha Rao");
+            var saved = Do("tap Save Profile");
+            Assert.Contains("toast: Details Saved successfully.", saved);
+            Assert.Contains("[More]", saved);                          // gone back
+            Assert.Contains("[username: Asha Rao]", Do("row 3"));
+        }
+
+        [Fact]
+        public void Manage_Profile_asks_an_OTP_for_a_new_number_and_saves_once_it_is_right()
+        {
+            SignIn();
+            Do("tab More");
+            Do("row 3");
+            Do("type mobno 9123456789");   // return key: the number is to be verified
+            var sent = Do("tap Save Profile");
+            Assert.Contains("sms to 9123456789: OTP", sent);
+            Assert.Contains("OTP Sent.", sent);
+            Assert.Contains("[otp: Enter OTP received via SMS.]", Do("answer Ok"));
+            Do("type otp 000000");
+            Assert.Contains("Invalid OTP.", Do("tap Ok"));
+            Do("answer Ok");
+            Do("type otp " + Otp(sent));
+            var saved = Do("tap Ok");
+            Assert.Contains("toast: Details Saved successfully.", saved);
+            Assert.Contains("[mobno: 9123456789]", Do("row 3"));
+        }
+
+        [Fact]
+        public void Manage_Profile_refuses_an_empty_company_and_the_name_Guest()
+        {
+            SignIn();
+            Do("tab More");
+            Do("row 3");
+            Do("type company ");
+            Assert.Contains("Please enter Company Name.", Do("tap Save Profile"));
+            Do("answer Ok");
+            Do("type company Asha Traders");
+            Do("type username guest");
+            Assert.Contains("Please enter a valid Usr Name.", Do("tap Save Profile"));
+            var after = Do("answer Ok");
+            Assert.DoesNotContain("Details Saved", after);
+            Assert.Contains("<Save Profile>", after);
+        }
+
+        [Fact]
+        public void Contact_Us_shows_the_company_and_hands_numbers_and_address_to_the_device()
+        {
+            SignIn();
+            Do("tab More");
+            var contact = Do("row 4");
+            Assert.Contains("Sample Trading Co\n12, Market Road, Andheri East, Mumbai 400069\n022 2836 4410\n(email.png)\norders@sampletrading.example\n<Call Now>\n<Whatsapp Us>", contact);
+            Assert.Contains("sheet: Call\n  <9876500011> <9876500022> <02228364410> <Cancel>", Do("tap Call Now"));
+            Assert.Contains("dial 9876500022\n", Do("answer 9876500022"));
+            Assert.Contains("mail to orders@sampletrading.example\n", Do("tap email.png"));
+            Assert.Contains("open whatsapp://send?phone=919876500011\n", Do("tap Whatsapp Us"));
+        }
+
+        [Fact]
+        public void ConvertText_formats_amounts_and_day_month_year_dates_and_the_card_converters_decide()
+        {
+            Assert.Equal("₹1,234.00", App.ConvertText("N", 1234m, "Amt"));
+            Assert.Equal("₹12,34,567.80", App.ConvertText("N", 1234567.8m, "Amt"));
+            Assert.Equal("₹500.00 Cr", App.ConvertText("N", 500m, "DbCr"));
+            Assert.Equal("₹500.00 Db", App.ConvertText("N", -500m, "DbCr"));
+            Assert.Equal("₹0.00 Db", App.ConvertText("N", 0m, "DbCr"));
+            Assert.Equal("12,34,568", App.ConvertText("N", 1234567.8m, "Num0"));
+            Assert.Equal("1234.50", App.ConvertText("N", 1234.5m, ""));
+            Assert.Equal("05/03/24", App.ConvertText("D", "05-03-2024", "Dt"));
+            Assert.Equal("05 Mar 2024", App.ConvertText("D", "05-03-2024", ""));
+            Assert.Equal("2024/03/05", App.ConvertText("D", "2024/03/05", "Dt"));   // not day-month-year: as it is
+            Assert.Equal("", App.ConvertText("X", "05-03-2024", "Dt"));
+
+            // An order's Comment shows only when there is one; the remarks take the status colour.
+            var shown = new StringNullOrEmptyBoolConverter();
+            Assert.Equal(new object[] { false, true, false, true, true, false }, new[]
+            {
+                shown.Convert("", null, null, null), shown.Convert("Dispatched in full", null, null, null),
+                shown.Convert("0", null, "N", null), shown.Convert("2", null, "N", null),
+                shown.Convert(1, null, "N1", null), shown.Convert(2, null, "N1", null),
+            });
+            var colour = new GARSALIX.Services.ColorConverter();
+            Assert.Equal(Color.FromHex("#235882"), colour.Convert("Dispatched", null, null, null));
+            Assert.Equal(Color.FromHex("#E60B00"), colour.Convert("Cancelled", null, null, null));
+            Assert.Equal(Color.Black, colour.Convert("", null, null, null));
+        }
+    }
+}
