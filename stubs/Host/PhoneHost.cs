@@ -36,6 +36,7 @@ namespace Host
         Page root, shown;
         bool stopped;
         static int requests;       // this process's HttpClient requests in flight
+        static long answeredAt;    // Environment.TickCount64 when an answer's headers last came in (its body is read after)
         static bool registered;
 
         PhoneHost(WebApplication server, string url)
@@ -189,7 +190,8 @@ namespace Host
         void Settle()
         {
             var clock = Stopwatch.StartNew();
-            while (!Closed && clock.ElapsedMilliseconds < CapMs && !(Ui.IsQuiet(QuietMs) && Volatile.Read(ref requests) == 0))
+            while (!Closed && clock.ElapsedMilliseconds < CapMs && !(Ui.IsQuiet(QuietMs) && Volatile.Read(ref requests) == 0
+                && Environment.TickCount64 - Interlocked.Read(ref answeredAt) >= QuietMs))
                 Thread.Sleep(10);
         }
 
@@ -344,7 +346,8 @@ namespace Host
             }
         }
 
-        // Counts this process's HttpClient requests in flight, from the HTTP handler's diagnostic events.
+        // Counts this process's HttpClient requests in flight and notes when an answer last came in, from the HTTP
+        // handler's diagnostic events.
         static void CountRequests() => DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
         {
             if (listener.Name == "HttpHandlerDiagnosticListener")
@@ -353,7 +356,10 @@ namespace Host
                     if (e.Key == "System.Net.Http.HttpRequestOut.Start")
                         Interlocked.Increment(ref requests);
                     else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                    {
+                        Interlocked.Exchange(ref answeredAt, Environment.TickCount64);
                         Interlocked.Decrement(ref requests);
+                    }
                 }), (name, a, b) => true);
         }));
 
