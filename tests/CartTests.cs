@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class CartTests : ShopTest
+    public class CartTests : AppTest
     {
         // Home > Kitchenware > Containers > the product in that row (1 Round Container 48 pcs, 2 Square Container 24, 3 Lunch Box 12).
         string OpenContainer(int row)

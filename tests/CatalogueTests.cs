@@ -6,21 +6,8 @@ using Xunit;
 
 namespace Tests
 {
-    // Catalogue and cart tests: reach the shown page, and call a handler whose button the first commit hides.
-    public abstract class ShopTest : AppTest
+    public class CatalogueTests : AppTest
     {
-        // The page a user sees now: the Shell's shown page, else the tab shown before signing in.
-        protected Page Shown() => Host.Ui.Invoke(() => Shell.Current?.CurrentPage ?? ((TabbedPage)Application.Current.MainPage).CurrentPage);
-
-        // Calls a handler of the shown page on the UI thread, as its (hidden) button would.
-        protected void Call(Page page, string handler) => Host.Ui.Invoke(() =>
-            page.GetType().GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .Invoke(page, new object[] { null, System.EventArgs.Empty }));
-    }
-
-    public class CatalogueTests : ShopTest
-    {
-
         [Fact]
         public void Browsing_goes_from_categories_through_sub_categories_and_products_to_the_card()
         {

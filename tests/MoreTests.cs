@@ -1,8 +1,4 @@
 using System;
-using System.Linq;
-using System.Reflection;
-using GARSALIX.Views;
-using Xamarin.Forms;
 using Xunit;
 
 namespace Tests
@@ -51,11 +47,7 @@ namespace Tests
         [Fact]
         public void Send_Feedback_from_a_guest_device_is_refused()
         {
-            Host.Ui.Invoke(() =>
-            {
-                var register = ((TabbedPage)Application.Current.MainPage).Children.OfType<Register>().First();
-                typeof(Register).GetMethod("OnSkip", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(register, new object[] { null, EventArgs.Empty });
-            });
+            Call(Shown(), "OnSkip");      // Register's hidden Skip button
             Assert.Contains("tabs: [Home]", Do("show"));
             Do("tab More");
             Do("row 6");

@@ -13,18 +13,6 @@ namespace Tests
         // The Register page inside MainPage, as the app made it.
         Register Page() => Host.Ui.Invoke(() => (Register)((TabbedPage)Application.Current.MainPage).Children[0]);
 
-        void Call(object page, string handler, params object[] args) => Host.Ui.Invoke(() =>
-            page.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, args));
-
-        string FillAndRegister(string name = "Asha")
-        {
-            Do("type mobno 9876543210");
-            Do("type username " + name);
-            Do("type compname " + name + " Traders");
-            Do("date dob 05/03/1990");
-            return Do("tap Register");
-        }
-
         static void WithOtpLifetime(string seconds, Action body)
         {
             var old = Environment.GetEnvironmentVariable("OTP_LIFETIME");
@@ -168,7 +156,7 @@ namespace Tests
         [Fact]
         public void Skip_registers_a_guest_and_opens_the_shell()
         {
-            Call(Page(), "OnSkip", null, EventArgs.Empty);
+            Call(Page(), "OnSkip");
             var home = Do("show");
             Assert.StartsWith("Guest", home);
             Assert.Contains("tabs: [Home] Cart Search Orders Dispatch More", home);

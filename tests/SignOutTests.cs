@@ -1,6 +1,3 @@
-using System;
-using System.Reflection;
-using Xamarin.Forms;
 using Xunit;
 
 namespace Tests
@@ -12,16 +9,14 @@ namespace Tests
         {
             SignIn();
             Do("tab More");
-            var more = Host.Ui.Invoke(() => ((Shell)Application.Current.MainPage).CurrentPage);
-            var onSignout = more.GetType().GetMethod("OnSignout", BindingFlags.NonPublic | BindingFlags.Instance);
-
-            Host.Ui.Invoke(() => onSignout.Invoke(more, new object[] { null, EventArgs.Empty }));
+            var more = Shown();
+            Call(more, "OnSignout");      // More's hidden Signout footer
             var asked = Do("show");
             Assert.Contains("Are you sure want to Signout?", asked);
             Assert.Contains("<Cancel> <Ok>", asked);
             Assert.Contains("tabs: Home Cart Search Orders Dispatch [More]", Do("answer Cancel"));
 
-            Host.Ui.Invoke(() => onSignout.Invoke(more, new object[] { null, EventArgs.Empty }));
+            Call(more, "OnSignout");
             var signedOut = Do("answer Ok");
             Assert.Contains("toast: Goodbye, Asha. You are signed out.", signedOut);
             Assert.Contains("<Register>", signedOut);

@@ -2,6 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Host;
+using Xamarin.Forms;
 using Xunit;
 
 // Xamarin.Forms holds global state: one test at a time.
@@ -25,16 +26,30 @@ namespace Tests
 
         protected string Do(string command) => Host.Command(command);
 
+        // The page a user sees now: the Shell's shown page, else the tab shown before signing in.
+        protected Page Shown() => Host.Ui.Invoke(() => Shell.Current?.CurrentPage ?? ((TabbedPage)Application.Current.MainPage).CurrentPage);
+
+        // Calls a page's handler on the UI thread, as its button would (the first commit hides some of them).
+        protected void Call(object page, string handler, params object[] args) => Host.Ui.Invoke(() =>
+            page.GetType().GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(page, args.Length == 0 ? new object[] { null, EventArgs.Empty } : args));
+
         protected static string Otp(string output) => Regex.Match(output, @"OTP (\d{6})").Groups[1].Value;
 
-        /// <summary>Registers this device with its OTP, as a user does, up to the approval message.</summary>
-        protected string Register(string mobno = "9876543210", string name = "Asha")
+        /// <summary>Fills the Register form and taps Register, as a user does.</summary>
+        protected string FillAndRegister(string name = "Asha", string mobno = "9876543210")
         {
             Do("type mobno " + mobno);
             Do("type username " + name);
             Do("type compname " + name + " Traders");
             Do("date dob 05/03/1990");
-            var sent = Do("tap Register");
+            return Do("tap Register");
+        }
+
+        /// <summary>Registers this device with its OTP, as a user does, up to the approval message.</summary>
+        protected string Register(string mobno = "9876543210", string name = "Asha")
+        {
+            var sent = FillAndRegister(name, mobno);
             Do("type otp " + Otp(sent));
             return Do("tap Ok");
         }
