@@ -54,7 +54,7 @@ namespace GARSALIX.Views
                 string sParam = "unid=" + App.pDeviceId;
 
                 HttpClient client = new HttpClient();
-                var responseString = await client.GetStringAsync(App.pUrl + $"getCart.aspx?" + sParam);
+                var responseString = await client.GetStringAsync(App.pUrl + "getCart.aspx?" + sParam);
 
                 List<Dictionary<string, object>> objs = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(responseString);
 
@@ -83,7 +83,7 @@ namespace GARSALIX.Views
                 sParam = sParam + "&option=details";
                 sParam = sParam + "&cnd=" + cOrd;
 
-                var responseString = await client.GetStringAsync(App.pUrl + $"getBooking.aspx?" + sParam);
+                var responseString = await client.GetStringAsync(App.pUrl + "getBooking.aspx?" + sParam);
 
                 List<OrderDet> friends = JsonConvert.DeserializeObject<List<OrderDet>>(responseString);
                 lstBook.ItemsSource = friends;
