@@ -102,6 +102,7 @@ namespace Host
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             Ui.Stop();
             Application.ClearCurrent();
+            Environment.SetEnvironmentVariable("DEVICE_NETWORK", null);   // the next phone starts online
             Console.SetOut(stdout);
             await StopServerAsync();
         }
@@ -223,13 +224,28 @@ namespace Host
                 StopAsync().GetAwaiter().GetResult();
                 return captured.Take() + said;
             }
-            try { said = Ui.Invoke(() => Do(verb, rest)); }
-            catch (Exception e) { said = "crash: " + e.Message; }
+            if (verb == "network")
+                said = Network(rest);
+            else
+                try { said = Ui.Invoke(() => Do(verb, rest)); }
+                catch (Exception e) { said = "crash: " + e.Message; }
             Settle();
             string screen = Closed ? "" : Ui.Invoke(() => Draw().ToString());
             if (Closed)
                 StopAsync().GetAwaiter().GetResult();
             return captured.Take() + (said != null ? said + "\n" : "") + screen;
+        }
+
+        // The device's network: off, the connectivity stand-in says so and the server is stopped, so that no request
+        // reaches it; on, both come back (the server's state is kept). Runs off the UI thread, which the server's
+        // stopping may need.
+        string Network(string state)
+        {
+            if (state != "off" && state != "on")
+                return "network off or network on";
+            Environment.SetEnvironmentVariable("DEVICE_NETWORK", state == "off" ? "off" : null);
+            Task.Run(() => state == "off" ? StopServerAsync() : server == null ? StartServerAsync() : Task.CompletedTask).GetAwaiter().GetResult();
+            return null;
         }
 
         // One command on the UI thread; returns what to say when it finds nothing (and changes nothing), else null.
@@ -278,7 +294,11 @@ namespace Host
                     tab.Select();
                     return null;
                 case "swipe":
-                    return rest == "left" || rest == "right" ? Swipe(screen.Carousel, rest == "left") : "swipe left or swipe right";
+                    string[] swipe = rest.Split(' ', 2);
+                    if (swipe[0] != "left" && swipe[0] != "right")
+                        return "swipe left or swipe right, then a carousel's name if not the lower one";
+                    var carousel = swipe.Length == 1 ? screen.Carousels.LastOrDefault() : screen.Carousels.FirstOrDefault(c => c.StyleId == swipe[1].Trim());
+                    return carousel == null && swipe.Length > 1 ? $"no carousel to swipe: {swipe[1]}" : Swipe(carousel, swipe[0] == "left");
                 case "back":
                     // Android hands the press to the top page (a modal's pops it); when nothing takes it, the app ends.
                     if (!root.SendBackButtonPressed())
@@ -287,7 +307,7 @@ namespace Host
                 case "answer":
                     return Answer(rest);
                 default:
-                    return $"unknown command: {verb} (tap, row, type, date, tab, swipe, back, answer, show, quit)";
+                    return $"unknown command: {verb} (tap, row, type, date, tab, swipe, network, back, answer, show, quit)";
             }
         }
 

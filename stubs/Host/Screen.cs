@@ -25,7 +25,7 @@ namespace Host
         public readonly List<(string Name, InputView Input)> Inputs = new List<(string, InputView)>();
         public readonly List<(string Name, DatePicker Picker)> Dates = new List<(string, DatePicker)>();
         public readonly List<Row> Rows = new List<Row>();
-        public CardsView Carousel;     // the last one drawn: on a page with two, the lower one
+        public readonly List<CardsView> Carousels = new List<CardsView>();   // in the order drawn: the last is the lower one
         List<string> lines;
         List<Target> targets;
 
@@ -99,17 +99,18 @@ namespace Host
                     Add($"({File(imageButton.Source)})");
                     break;
                 case Image image:
-                    // Shown when a tap reaches it: its own recognizer, or its direct parent's (that parent is the target).
+                    // Shown when a tap reaches it (its own recognizer, or its direct parent's: that parent is the target),
+                    // or its direct parent takes another gesture (the zoom page's pinch, pan and swipe).
                     if (tap != null)
                         targets.Add(new Target(new[] { File(image.Source), image.StyleId }, image, () => tap.SendTapped(image)));
-                    if (tap != null || TapOf(image.Parent) != null)
+                    if (tap != null || (image.Parent as View)?.GestureRecognizers.Count > 0)
                         Add($"({File(image.Source)})");
                     break;
                 case ListView list:
                     WalkList(list);
                     break;
                 case CardsView cards:
-                    Carousel = cards;
+                    Carousels.Add(cards);
                     if (cards.CurrentView != null)
                     {
                         Walk(cards.CurrentView);
