@@ -68,6 +68,7 @@ namespace GARSALIX.Views
                 new Tables { CCODE = 4, NAME = "Contact", PRD_IMAGE = "contact.png" },
                 new Tables { CCODE = 5, NAME = "Share this App", PRD_IMAGE = "share.png" },
                 new Tables { CCODE = 6, NAME = "Send Feedback", PRD_IMAGE = "feedback.png" },
+                new Tables { CCODE = 7, NAME = "Terms & Condition", PRD_IMAGE = "terms.png" },
             };
             lstMenu.ItemsSource = tabMenu;
         }
@@ -117,6 +118,9 @@ namespace GARSALIX.Views
                     break;
                 case 6:
                     sendfdbk.IsVisible = true;
+                    break;
+                case 7:
+                    await Shell.Current.Navigation.PushAsync(new About_TC("T"), false);
                     break;
             }
             isTap = false;
