@@ -1,7 +1,3 @@
-using System.Linq;
-using GARSALIX.Models;
-using PanCardView;
-using Xamarin.Forms;
 using Xunit;
 
 namespace Tests
@@ -47,16 +43,20 @@ namespace Tests
             Assert.Contains("(p101.png)\n1/3\n", card);    // the main picture, IMG1 and IMG2 (IMGYESNO3 is 0)
             Assert.Contains("Round Container 500 ml\nCODE \nP101\nCATEGORY \nKitchenware\nSUB CATEGORY \nContainers\nPer CArton Qty\n48\nUnit\npcs\n<Book Now>\n1/3", card);
 
+            card = Do("swipe left cview1");      // the product's second picture, IMG1
+            Assert.Contains("(p101_1.png)\n2/3\n", card);
+            Assert.Contains("CODE \nP101", card);
+            Assert.StartsWith("Round Container 500 ml\n(p101_1.png)\n1/1", Do("tap p101_1.png"));
+            Assert.Contains("(p101_1.png)\n2/3\n", Do("back"));
+
             card = Do("swipe left");
             Assert.StartsWith("Square Container 1 L\n(back.png)\nSquare Container 1 L", card);
             Assert.Contains("(p102.png)\n1/2\n", card);
             Assert.Contains("CODE \nP102", card);
             Assert.Contains("2/3", card);
 
-            var picture = Do("tap p102.png");
-            Assert.StartsWith("Square Container 1 L", picture);
-            Assert.Equal("p102.png", Host.Ui.Invoke(() => ((PrdImg)((CardsView)Shown().FindByName("cview")).ItemsSource.Cast<object>().Single()).PRD_IMG));
-            Assert.Contains("CODE \nP102", Do("back"));
+            Do("network off");
+            Assert.Contains("toast: No Net Connection.", Do("tap Book Now"));
         }
 
         [Fact]

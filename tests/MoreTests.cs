@@ -10,11 +10,15 @@ namespace Tests
         {
             SignIn();
             var menu = Do("tab More");
-            Assert.Contains("1. About Us\n2. My Cart\n3. Manage Profile\n4. Contact\n5. Share this App\n6. Send Feedback\nVersion : 1\n", menu);
+            Assert.Contains("1. About Us\n2. My Cart\n3. Manage Profile\n4. Contact\n5. Share this App\n6. Send Feedback\n7. Terms & Condition\nVersion : 1\n", menu);
 
             var about = Do("row 1");
             Assert.Contains("About Sample Trading Co", about);
             Assert.Contains("Sample Trading Co supplies kitchenware", about);
+            Do("back");
+
+            var terms = Do("row 7");
+            Assert.Contains("Terms and Conditions\n(cart.png)\n(home.png)\nRates are per piece and exclude GST.", terms);
             Do("back");
 
             var shared = Do("row 5");

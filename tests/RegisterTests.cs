@@ -120,6 +120,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Without_a_network_Check_for_Approval_shows_NetConnection_and_Retry_the_form_once_it_is_back()
+        {
+            Register();
+            Do("network off");
+            Assert.StartsWith("No Connection\nNo Internet Connection. Please check your connection and try again.\n<Retry>", Do("tap Check for Approval"));
+            Assert.StartsWith("No Connection", Do("tap Retry"));   // still off
+            Do("network on");
+            Assert.Contains("<Register>", Do("tap Retry"));
+            Assert.Contains("tabs: [Home]", FillAndRegister());    // the server still knows the device
+        }
+
+        [Fact]
         public void Check_for_Approval_before_approval_shows_the_servers_message()
         {
             Call(Page(), "ChkStatus", Rows("0", "Please wait for approval."));
