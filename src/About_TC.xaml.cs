@@ -78,7 +78,7 @@ namespace GARSALIX.Views
             }
             catch (Exception ex)
             {
-
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
         }
 

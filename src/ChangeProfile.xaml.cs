@@ -2,6 +2,7 @@ using GARSALIX.Services;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web;
@@ -168,7 +169,7 @@ namespace GARSALIX.Views
             }
             if (!isError)
             {
-                if (dob.Date.ToString("dd/MM/yyyy") == "01/01/1900")
+                if (dob.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) == "01/01/1900")
                 {
                     await DisplayAlert(App.pTitle, "Please enter valid Date of Birth.", "Ok");
                     isError = true;
@@ -181,7 +182,8 @@ namespace GARSALIX.Views
                 if (verify)
                 {
                     isError = await OnSaveUser();
-                    await Navigation.PopAsync();
+                    if (!isError)
+                        await Navigation.PopAsync();
                 }
                 else
                     VerifyMobile();
@@ -195,7 +197,7 @@ namespace GARSALIX.Views
                 string json;
                 var v = $"unid={App.pDeviceId}";
                 v += $"&mobverify=1";
-                v += $"&mobno={mobno.Text}";
+                v += $"&mobno={HttpUtility.UrlEncode(mobno.Text)}";
                 json = await _client.GetStringAsync(App.pUrl + $"ResendOtp.aspx?{v}");
                 List<Dictionary<string, object>> response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
                 activityIndicator.IsRunning = false;
@@ -212,7 +214,7 @@ namespace GARSALIX.Views
             }
             catch (Exception)
             {
-
+                await DisplayAlert(App.pTitle, "Some Issue. OTP not sent. Try again later!", "Ok");
             }
         }
 
@@ -253,23 +255,30 @@ namespace GARSALIX.Views
         private async void ChkOTP_Clicked(object sender, EventArgs e)
         {
             ((Button)sender).IsEnabled = false;
-            var json = await _client.GetStringAsync(App.pUrl + $"chkOtp.aspx?unid={App.pDeviceId}&otp={otp.Text}&mobverify=1");
-            List<Dictionary<string, object>> response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
-            byte result = byte.Parse(response[0]["result"].ToString());
-            if (result == 1)
+            try
             {
-                await OnSaveUser();
-                if (cRegister)
-                    this.UserVerify?.Invoke(this, true);
-                await Navigation.PopAsync();
+                var json = await _client.GetStringAsync(App.pUrl + $"chkOtp.aspx?unid={App.pDeviceId}&otp={otp.Text}&mobverify=1");
+                List<Dictionary<string, object>> response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
+                byte result = byte.Parse(response[0]["result"].ToString());
+                if (result == 1)
+                {
+                    await OnSaveUser();
+                    if (cRegister)
+                        this.UserVerify?.Invoke(this, true);
+                    await Navigation.PopAsync();
+                }
+                else if (result == 2 || result == 0)
+                {
+                    if (result == 2)
+                        await DisplayAlert(App.pTitle, "OTP Expired.Please click on Resend for New OTP.", "Ok");
+                    else
+                        await DisplayAlert(App.pTitle, "Invalid OTP.", "Ok");
+                    otp.Focus();
+                }
             }
-            else if (result == 2 || result == 0)
+            catch (Exception)
             {
-                if (result == 2)
-                    await DisplayAlert(App.pTitle, "OTP Expired.Please click on Resend for New OTP.", "Ok");
-                else
-                    await DisplayAlert(App.pTitle, "Invalid OTP.", "Ok");
-                otp.Focus();
+                await DisplayAlert(App.pTitle, "Please try again later", "Ok");
             }
             ((Button)sender).IsEnabled = true;
         }
@@ -277,19 +286,26 @@ namespace GARSALIX.Views
         private async void Resend_Clicked(object sender, EventArgs e)
         {
             ((Button)sender).IsEnabled = false;
-            var json = await _client.GetStringAsync(App.pUrl + $"ResendOtp.aspx?unid={App.pDeviceId}");
-            List<Dictionary<string, object>> response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
-            byte result = byte.Parse(response[0]["result"].ToString());
-            if (result == 1)
+            try
             {
-                await DisplayAlert(App.pTitle, "OTP Sent.", "Ok");
-                OtpOption(response[0]["otptext"].ToString(), short.Parse(response[0]["otpexpiry"].ToString()));
+                var json = await _client.GetStringAsync(App.pUrl + $"ResendOtp.aspx?unid={App.pDeviceId}");
+                List<Dictionary<string, object>> response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
+                byte result = byte.Parse(response[0]["result"].ToString());
+                if (result == 1)
+                {
+                    await DisplayAlert(App.pTitle, "OTP Sent.", "Ok");
+                    OtpOption(response[0]["otptext"].ToString(), short.Parse(response[0]["otpexpiry"].ToString()));
+                }
+                else if (result == 2)
+                {
+                    main.IsVisible = false;
+                    otpChk.IsVisible = true;
+                    otp.Focus();
+                }
             }
-            else if (result == 2)
+            catch (Exception)
             {
-                main.IsVisible = false;
-                otpChk.IsVisible = true;
-                otp.Focus();
+                await DisplayAlert(App.pTitle, "Please try again later", "Ok");
             }
             ((Button)sender).IsEnabled = true;
         }
@@ -303,6 +319,7 @@ namespace GARSALIX.Views
         {
             popup.IsVisible = true;
             activityIndicator.IsRunning = true;
+            bool isError = false;
             try
             {
                 HttpClient client = new HttpClient();
@@ -310,7 +327,7 @@ namespace GARSALIX.Views
                 v += $"&compname={HttpUtility.UrlEncode(company.Text)}";
                 v += $"&username={HttpUtility.UrlEncode(username.Text)}";
                 v += $"&mobno={HttpUtility.UrlEncode(mobno.Text)}";
-                v += $"&dob={dob.Date.ToString("dd/MM/yyyy")}";
+                v += $"&dob={dob.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)}";
                 string c = await client.GetStringAsync(App.pUrl + $"UpdateUser.aspx?{v}");
                 activityIndicator.IsRunning = false;
                 List<Dictionary<string, object>> result = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(c);
@@ -325,11 +342,12 @@ namespace GARSALIX.Views
             }
             catch (Exception)
             {
-
+                DependencyService.Get<IMessage>().ShortAlert("Details not saved");
+                isError = true;
             }
             activityIndicator.IsRunning = false;
             popup.IsVisible = false;
-            return true;
+            return isError;
         }
 
         private void Home_Clicked(object sender, EventArgs e)

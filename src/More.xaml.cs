@@ -106,7 +106,6 @@ namespace GARSALIX.Views
                         msg = msg.Replace("\\n", Environment.NewLine);
                         var pResu = new ShareTextRequest
                         {
-                            Uri = msg,
                             Title = "Share " + App.pAppName,
                             Subject = "Share " + App.pAppName,
                             Text = msg
@@ -114,7 +113,7 @@ namespace GARSALIX.Views
                         await Share.RequestAsync(pResu);
                         DependencyService.Get<IMessage>().ShortAlert("Shared Successfully");
                     }
-                    catch (Exception) { }
+                    catch (Exception) { DependencyService.Get<IMessage>().ShortAlert("Please try again later"); }
                     break;
                 case 6:
                     sendfdbk.IsVisible = true;
@@ -169,8 +168,8 @@ namespace GARSALIX.Views
                     string pResult = await client.GetStringAsync(pURL);
                     List<Dictionary<string, object>> pResultData = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(pResult);
                     // A result of 1 means saved and 2 means a server failure. Any other byte means
-                    // not subscribed. A non-numeric value or one over 255 throws and is silently
-                    // ignored.
+                    // not subscribed. A non-numeric value or one over 255 throws into the catch
+                    // below.
                     byte status = Byte.Parse(pResultData[0]["result"].ToString());
                     switch (status)
                     {
@@ -185,9 +184,13 @@ namespace GARSALIX.Views
                             break;
                     }
                 }
-                catch (Exception) { }
-                // Placed after the catch, so the form closes even when sending failed. Empty
-                // remarks keep it open.
+                catch (Exception)
+                {
+                    DependencyService.Get<IMessage>().ShortAlert("Sorry but due to some technical reasons we have not received your feedback. Please try again in some time.");
+                    return;
+                }
+                // Placed after the catch, which returns when sending failed, so that the form and
+                // its remarks stay open then. Empty remarks keep it open too.
                 sendfdbk.IsVisible = false;
             }
         }
@@ -212,7 +215,7 @@ namespace GARSALIX.Views
                 // user stays here.
                 Application.Current.MainPage = new MainPage();
             }
-            catch (Exception) { }
+            catch (Exception) { DependencyService.Get<IMessage>().ShortAlert("Please try again later"); }
         }
 
         private void Close_Clicked(object sender, EventArgs e)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -65,7 +66,7 @@ namespace GARSALIX.Views
                 strUrlParameters += "&apnsid="+ App.pApnsid;
                 strUrlParameters += "&compname="+ HttpUtility.UrlEncode(compname.Text);
 				// The server receives the date as dd/MM/yyyy, matching the picker format.
-				strUrlParameters += "&dob=" + dob.Date.ToString("dd/MM/yyyy");
+				strUrlParameters += "&dob=" + dob.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
 				strUrlParameters += "&skip=0";
 				var response = await _client.GetStringAsync(App.pUrl + "Register.aspx?" + strUrlParameters);
 				// The name is stored only after the request succeeds.
@@ -227,34 +228,45 @@ namespace GARSALIX.Views
 					}
 				((Button)sender).IsEnabled = true;
 			}
-			catch (Exception){ }
+			catch (Exception)
+			{
+				await DisplayAlert(App.pTitle, "Please try again later", "Ok");
+				((Button)sender).IsEnabled = true;
+			}
 		}
 		private async void Resend_Clicked(object sender, EventArgs e) 
         {
 			((Button)sender).IsEnabled = false;
-			var strUrlParameters = "unid=" + App.pDeviceId;
-			string strResult = await _client.GetStringAsync(App.pUrl + "//ResendOtp.aspx?" + strUrlParameters);
-			List<Dictionary<string, object>> response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(strResult);
-            byte bytResult= byte.Parse(response[0]["result"].ToString());
-            // ResendOtp codes are 1 for a new OTP, which restarts the countdown with the new
-            // expiry, and 2 for already sent, which keeps the OTP panel. Anything else shows the
-            // message panel.
-            if(bytResult==1)
-            {//OTP SENT
-                await DisplayAlert(App.pTitle, "OTP Sent.", "Ok");
-                OtpOption(response[0]["otptext"].ToString(), short.Parse(response[0]["otpexpiry"].ToString()));
-            }else if (bytResult == 2)
-            {//OTP ALREADY SENT
-                register.IsVisible = false;
-                otpChk.IsVisible = true;
-                otp.Focus();
-                message.IsVisible = false;
-            }else
-            {
-                register.IsVisible = false;
-                otpChk.IsVisible = false;
-                message.IsVisible = true;
-            }
+			try
+			{
+				var strUrlParameters = "unid=" + App.pDeviceId;
+				string strResult = await _client.GetStringAsync(App.pUrl + "//ResendOtp.aspx?" + strUrlParameters);
+				List<Dictionary<string, object>> response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(strResult);
+                byte bytResult= byte.Parse(response[0]["result"].ToString());
+                // ResendOtp codes are 1 for a new OTP, which restarts the countdown with the new
+                // expiry, and 2 for already sent, which keeps the OTP panel. Anything else shows the
+                // message panel.
+                if(bytResult==1)
+                {//OTP SENT
+                    await DisplayAlert(App.pTitle, "OTP Sent.", "Ok");
+                    OtpOption(response[0]["otptext"].ToString(), short.Parse(response[0]["otpexpiry"].ToString()));
+                }else if (bytResult == 2)
+                {//OTP ALREADY SENT
+                    register.IsVisible = false;
+                    otpChk.IsVisible = true;
+                    otp.Focus();
+                    message.IsVisible = false;
+                }else
+                {
+                    register.IsVisible = false;
+                    otpChk.IsVisible = false;
+                    message.IsVisible = true;
+                }
+			}
+			catch (Exception)
+			{
+				await DisplayAlert(App.pTitle, "Please try again later", "Ok");
+			}
             ((Button)sender).IsEnabled = true;
         }
 
@@ -287,7 +299,7 @@ namespace GARSALIX.Views
             }
             else
             {
-                await Task.Run(() =>
+                await Device.InvokeOnMainThreadAsync(() =>
                 {
                     App.Current.MainPage = new NavigationPage(new NetConnection());
                 });
@@ -326,7 +338,7 @@ namespace GARSALIX.Views
             }
             else
             {
-                await Task.Run(() =>
+                await Device.InvokeOnMainThreadAsync(() =>
                 {
                     App.Current.MainPage = new NavigationPage(new NetConnection());
                 });

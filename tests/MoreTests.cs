@@ -1,4 +1,6 @@
 using System;
+using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -24,6 +26,7 @@ namespace Tests
             var shared = Do("row 5");
             Assert.Contains("share Order from Sample Trading Co on your phone." + Environment.NewLine + "Ask us for the app: 9876500011\n", shared);
             Assert.Contains("toast: Shared Successfully", shared);
+            Assert.Single(Regex.Matches(shared, "Order from Sample Trading Co"));   // the text alone, not again as a link
         }
 
         [Fact]
@@ -93,6 +96,43 @@ namespace Tests
             var saved = Do("tap Ok");
             Assert.Contains("toast: Details Saved successfully.", saved);
             Assert.Contains("[mobno: 9123456789]", Do("row 3"));
+        }
+
+        [Fact]
+        public void Manage_Profile_without_a_network_keeps_the_form_and_its_OTP_buttons_say_so()
+        {
+            SignIn();
+            Do("tab More");
+            Do("row 3");
+            Do("type username Asha Rao");
+            Do("network off");
+            var unsaved = Do("tap Save Profile");
+            Assert.Contains("toast: Details not saved", unsaved);
+            Assert.Contains("[username: Asha Rao]", unsaved);          // still on the form
+            Do("network on");
+
+            Do("type mobno 9123456789");
+            var old = Environment.GetEnvironmentVariable("OTP_LIFETIME");
+            Environment.SetEnvironmentVariable("OTP_LIFETIME", "1");
+            var sent = Do("tap Save Profile");
+            Environment.SetEnvironmentVariable("OTP_LIFETIME", old);
+            Do("answer Ok");
+            Thread.Sleep(2500);   // the countdown reaches 0 and Resend is enabled
+            Do("network off");
+            Do("type otp " + Otp(sent));
+            var check = Do("tap Ok");
+            Assert.Contains("Please try again later", check);
+            Assert.DoesNotContain("crash", check);
+            Do("answer Ok");
+            var resend = Do("tap Resend OTP");
+            Assert.Contains("Please try again later", resend);
+            Assert.DoesNotContain("crash", resend);
+            Do("answer Ok");
+
+            Do("network on");
+            Assert.Contains("OTP Expired.", Do("tap Ok"));               // both buttons work again
+            Do("answer Ok");
+            Assert.Contains("OTP Sent.", Do("tap Resend OTP"));
         }
 
         [Fact]

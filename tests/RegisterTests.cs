@@ -119,16 +119,49 @@ namespace Tests
             Assert.Contains(then, Do("tap " + button));
         }
 
-        [Fact]
-        public void Without_a_network_Check_for_Approval_shows_NetConnection_and_Retry_the_form_once_it_is_back()
+        // The NetConnection page is set on the UI thread: the host reports one set from another thread as a crash.
+        [Theory]
+        [InlineData(true, "Check for Approval", "tabs: [Home]")]
+        [InlineData(false, "Re Register", "sms to 9876543210")]
+        public void Without_a_network_the_button_shows_NetConnection_and_Retry_the_form_once_it_is_back(bool verified, string button, string then)
         {
-            Register();
+            var sent = FillAndRegister();
+            if (verified)
+            {
+                Do("type otp " + Otp(sent));
+                Do("tap Ok");
+            }
             Do("network off");
-            Assert.StartsWith("No Connection\nNo Internet Connection. Please check your connection and try again.\n<Retry>", Do("tap Check for Approval"));
+            var offline = Do("tap " + button);
+            Assert.StartsWith("No Connection\nNo Internet Connection. Please check your connection and try again.\n<Retry>", offline);
+            Assert.DoesNotContain("crash", offline);
             Assert.StartsWith("No Connection", Do("tap Retry"));   // still off
             Do("network on");
             Assert.Contains("<Register>", Do("tap Retry"));
-            Assert.Contains("tabs: [Home]", FillAndRegister());    // the server still knows the device
+            Assert.Contains(then, FillAndRegister());    // the server still knows the device
+        }
+
+        [Fact]
+        public void Without_a_network_Ok_and_Resend_say_so_and_work_once_it_is_back()
+        {
+            string sent = null;
+            WithOtpLifetime("1", () => sent = FillAndRegister());
+            Thread.Sleep(2500);   // the countdown reaches 0 and Resend is enabled
+            Do("network off");
+            Do("type otp " + Otp(sent));
+            Assert.Contains("Please try again later", Do("tap Ok"));
+            Do("answer Ok");
+            var resend = Do("tap Resend OTP");
+            Assert.Contains("Please try again later", resend);
+            Assert.DoesNotContain("crash", resend);
+            Do("answer Ok");
+
+            Do("network on");
+            var resent = Do("tap Resend OTP");
+            Assert.Contains("OTP Sent.", resent);
+            Do("answer Ok");
+            Do("type otp " + Otp(resent));
+            Assert.Contains("Thank you, Asha.", Do("tap Ok"));
         }
 
         [Fact]

@@ -1,7 +1,8 @@
 // Stand-in for the Xamarin.Essentials package, whose build for this platform only throws: only the members this app calls.
-// The device's dialer, mailer, browser, launcher and share sheet answer by printing one line that says what they were asked.
+// The device's dialer, mailer, browser, launcher and share sheet answer by printing what they were asked (one line; the share sheet its text and its link).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
@@ -111,7 +112,8 @@ namespace Xamarin.Essentials
     {
         public static Task RequestAsync(ShareTextRequest request)
         {
-            Console.Out.WriteLine("share " + (request.Text ?? request.Uri));
+            // The sheet shares the text and the link, one after the other, as a phone's does.
+            Console.Out.WriteLine("share " + string.Join(Environment.NewLine, new[] { request.Text, request.Uri }.Where(t => !string.IsNullOrWhiteSpace(t))));
             return Task.CompletedTask;
         }
     }

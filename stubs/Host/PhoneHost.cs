@@ -87,6 +87,12 @@ namespace Host
         {
             GARSALIX.App.pUrl = Url;    // a second start in one process finds App's settings already read
             var app = new GARSALIX.App();
+            // A phone's platform takes a new main page on its UI thread only: one set from another thread is a crash.
+            app.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage) && !Ui.IsCurrent)
+                    Crash(new InvalidOperationException("the main page was set off the UI thread"));
+            };
             FollowShown();
             app.SendStart();
         }
