@@ -115,9 +115,9 @@ namespace GARSALIX.Views
 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-               
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
 
             popup.IsVisible = false ;

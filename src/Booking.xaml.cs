@@ -80,7 +80,7 @@ namespace GARSALIX.Views
             {
                 HttpClient client = new HttpClient();
                 var str = "unid=" + App.pDeviceId;
-                str += "&type=O";
+                str += "&type=" + (cType == "C" ? "C" : "O");
 
                 str += "&option=summary";
                 str += "&cnd=";
@@ -103,6 +103,7 @@ namespace GARSALIX.Views
             }
             catch (Exception e2)
             {
+                await DisplayAlert(App.pTitle, e2.Message, "Ok");
             }
             finally
             {

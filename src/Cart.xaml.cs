@@ -96,7 +96,7 @@ namespace GARSALIX.Views
                 boxpcsv = int.Parse(boxpcs.Text);
             }
             int total = boxc * boxpcsv;
-            totqty.Text = "=  " + total.ToString("#") + " " + prd_unit.Text;
+            totqty.Text = "=  " + total.ToString("0") + " " + prd_unit.Text;
         }
 
         private async void Update_Clicked(object sender, EventArgs e)

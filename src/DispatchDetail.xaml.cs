@@ -118,8 +118,9 @@ namespace GARSALIX.Views
                     header.Text = h;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
 
             popup.IsVisible = false;

@@ -135,6 +135,8 @@ namespace GARSALIX.Views
             }
 
             cview.ItemsSource = _product;
+            if (_product == null)
+                return;
             foreach (ProductDet v in _product.Where(c => c.PRD_CODE.ToUpper().Equals(prd_code.ToUpper())).ToList())
             {
                 var Index = _product.IndexOf(v);
@@ -315,6 +317,7 @@ namespace GARSALIX.Views
                 }
                 catch (Exception)
                 {
+                    DependencyService.Get<IMessage>().ShortAlert("Booking Failed. Please try again.");
                 }
             }
             else
@@ -341,23 +344,30 @@ namespace GARSALIX.Views
             data = data + "&rate=" + rate.Text;
             data = data + "&prd_code=" + prdcode.Text;
             data = data + "&prd_unit=" + prd_unit.Text;
-            var response = await _client.GetStringAsync(App.pUrl + "/SaveCart.aspx?" + data);
-            var obj = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
-            byte result = byte.Parse(obj[0]["result"].ToString());
-            switch (result)
+            try
             {
-                case 0:
-                    DependencyService.Get<IMessage>().ShortAlert("Invalid User. Please check your subscription!");
-                    break;
-                case 1:
-                    DependencyService.Get<IMessage>().ShortAlert("Booking Done Successfully!");
-                    break;
-                case 2:
-                    DependencyService.Get<IMessage>().ShortAlert("Item already exists in the cart. Kindly go to your cart and modify the quantity instead.");
-                    break;
-                default:
-                    DependencyService.Get<IMessage>().ShortAlert("Booking Failed. Please try again.");
-                    break;
+                var response = await _client.GetStringAsync(App.pUrl + "/SaveCart.aspx?" + data);
+                var obj = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
+                byte result = byte.Parse(obj[0]["result"].ToString());
+                switch (result)
+                {
+                    case 0:
+                        DependencyService.Get<IMessage>().ShortAlert("Invalid User. Please check your subscription!");
+                        break;
+                    case 1:
+                        DependencyService.Get<IMessage>().ShortAlert("Booking Done Successfully!");
+                        break;
+                    case 2:
+                        DependencyService.Get<IMessage>().ShortAlert("Item already exists in the cart. Kindly go to your cart and modify the quantity instead.");
+                        break;
+                    default:
+                        DependencyService.Get<IMessage>().ShortAlert("Booking Failed. Please try again.");
+                        break;
+                }
+            }
+            catch (Exception)
+            {
+                DependencyService.Get<IMessage>().ShortAlert("Booking Failed. Please try again.");
             }
             GetCart();
             button.IsEnabled = true;
@@ -377,7 +387,7 @@ namespace GARSALIX.Views
                 boxpcsv = int.Parse(boxpcs.Text);
             }
             int total = boxc * boxpcsv;
-            totqty.Text = "=  " + total.ToString("#") + " " + prd_unit.Text;
+            totqty.Text = "=  " + total.ToString("0") + " " + prd_unit.Text;
         }
         private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
@@ -387,7 +397,8 @@ namespace GARSALIX.Views
             string img = "";
             string cde = "";
             cde = details.PRD_CODE;
-            switch (frmz)
+            // The picture's number is in its code (PRD_CODE + "_n"), since a missing picture leaves no place in the carousel.
+            switch (frmz == 0 ? 0 : int.Parse(details.PIMG[frmz].PRD_CODE.Substring(cde.Length + 1)))
             {
                 case 1:
                     img = details.IMG1;

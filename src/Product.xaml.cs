@@ -118,8 +118,9 @@ namespace GARSALIX.Views
                 }
                 lstProduct.ItemsSource = products;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
             popup.IsVisible = false;
             activityIndicator.IsRunning = false;

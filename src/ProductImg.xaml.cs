@@ -40,6 +40,7 @@ namespace GARSALIX.Views
             prd_name = rPrd_name;
             Title = prd_name;
             title1.Text = prd_name;
+            img1 = new List<PrdImg> { new PrdImg { PRD_IMG = rimgName, PRD_CODE = rPrd_code } };
             GetProduct();
 
         }
@@ -69,13 +70,13 @@ namespace GARSALIX.Views
             var currentindex = cview.SelectedIndex;
 
             // Carousel panning is disabled in the XAML, so swipes from the zoom container are the
-            // only gesture that changes photos. A left swipe steps back and a right swipe steps
-            // forward, clamped to the first and last photo because the carousel is not cyclical.
-            if (e.Direction == SwipeDirection.Left && currentindex > 0)
+            // only gesture that changes photos. A left swipe steps forward and a right swipe steps
+            // back, clamped to the first and last photo because the carousel is not cyclical.
+            if (e.Direction == SwipeDirection.Right && currentindex > 0)
             {
                 currentindex--;
             }
-            if (e.Direction == SwipeDirection.Right && currentindex < cview.ItemsCount - 1)
+            if (e.Direction == SwipeDirection.Left && currentindex < cview.ItemsCount - 1)
             {
                 currentindex++;
             }

@@ -115,6 +115,7 @@ namespace GARSALIX.Views
             {
                 popup.IsVisible = false;
                 activityIndicator.IsRunning = false;
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
         }
 

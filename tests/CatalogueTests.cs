@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using GARSALIX.Models;
+using GARSALIX.Views;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Tests
@@ -55,8 +59,44 @@ namespace Tests
             Assert.Contains("CODE \nP102", card);
             Assert.Contains("2/3", card);
 
+            Do("tap Book Now");
+            Do("type qty 2");
             Do("network off");
+            var failed = Do("tap Book");
+            Assert.Contains("toast: Booking Failed. Please try again.", failed);
+            Assert.DoesNotContain("crash", failed);
             Assert.Contains("toast: No Net Connection.", Do("tap Book Now"));
+            Do("network on");
+            Do("tap Book Now");
+            Do("type qty 2");
+            Assert.Contains("toast: Booking Done Successfully!", Do("tap Book"));
+        }
+
+        // Pages that the app's own pages do not open this way, pushed as a page of the app would.
+        void Open(System.Func<Page> page) => Host.Ui.Invoke(() => Shell.Current.Navigation.PushAsync(page()));
+
+        [Fact]
+        public void The_zoom_page_shows_a_picture_by_its_name_and_a_left_swipe_steps_to_the_next()
+        {
+            SignIn();
+            Open(() => new ProductImg("P101", "Round Container 500 ml", "p101_2.png"));
+            Assert.Contains("(p101_2.png)\n1/1", Do("show"));
+            Do("back");
+
+            Open(() => new ProductImg("P101", "Round Container 500 ml", new List<PrdImg> {
+                new PrdImg { PRD_IMG = "p101.png", PRD_CODE = "P101" }, new PrdImg { PRD_IMG = "p101_1.png", PRD_CODE = "P101_1" }, new PrdImg { PRD_IMG = "p101_2.png", PRD_CODE = "P101_2" } }));
+            Assert.Contains("(p101_1.png)\n2/3", Do("swipe left"));
+            Assert.Contains("(p101.png)\n1/3", Do("swipe right"));
+        }
+
+        [Fact]
+        public void A_card_opened_by_a_search_text_without_a_product_list_opens_empty()
+        {
+            SignIn();
+            Open(() => new PDetail("P101", "Round Container 500 ml", "Containers", "round"));
+            var card = Do("show");
+            Assert.DoesNotContain("crash", card);
+            Assert.DoesNotContain("<Book Now>", card);
         }
 
         [Fact]

@@ -42,6 +42,12 @@ namespace Tests
             Assert.Contains("\nAsha\n", detail);
             Assert.Contains("Sr. No.: 1 | Round Container 500 ml | CODE : P101 | QTY : 3 | Quantity : 144 | Status : Dispatched | Remarks : urgent", detail);
             Assert.Contains($"2. Order no.: {first} |", Do("back"));
+
+            // Custom orders are asked for as such: these were ordinary ones.
+            Host.Ui.Invoke(() => Xamarin.Forms.Shell.Current.Navigation.PushAsync(new GARSALIX.Views.Booking("C")));
+            var custom = Do("show");
+            Assert.Contains("Custom Order Booking", custom);
+            Assert.Contains("No Order Details available", custom);
         }
 
         [Fact]
