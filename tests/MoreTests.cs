@@ -112,24 +112,11 @@ namespace Tests
             Do("network on");
 
             Do("type mobno 9123456789");
-            var old = Environment.GetEnvironmentVariable("OTP_LIFETIME");
-            Environment.SetEnvironmentVariable("OTP_LIFETIME", "1");
-            var sent = Do("tap Save Profile");
-            Environment.SetEnvironmentVariable("OTP_LIFETIME", old);
+            string sent = null;
+            WithOtpLifetime("1", () => sent = Do("tap Save Profile"));
             Do("answer Ok");
             Thread.Sleep(2500);   // the countdown reaches 0 and Resend is enabled
-            Do("network off");
-            Do("type otp " + Otp(sent));
-            var check = Do("tap Ok");
-            Assert.Contains("Please try again later", check);
-            Assert.DoesNotContain("crash", check);
-            Do("answer Ok");
-            var resend = Do("tap Resend OTP");
-            Assert.Contains("Please try again later", resend);
-            Assert.DoesNotContain("crash", resend);
-            Do("answer Ok");
-
-            Do("network on");
+            OkAndResendFailWithoutANetwork(Otp(sent));
             Assert.Contains("OTP Expired.", Do("tap Ok"));               // both buttons work again
             Do("answer Ok");
             Assert.Contains("OTP Sent.", Do("tap Resend OTP"));

@@ -13,14 +13,6 @@ namespace Tests
         // The Register page inside MainPage, as the app made it.
         Register Page() => Host.Ui.Invoke(() => (Register)((TabbedPage)Application.Current.MainPage).Children[0]);
 
-        static void WithOtpLifetime(string seconds, Action body)
-        {
-            var old = Environment.GetEnvironmentVariable("OTP_LIFETIME");
-            Environment.SetEnvironmentVariable("OTP_LIFETIME", seconds);
-            try { body(); }
-            finally { Environment.SetEnvironmentVariable("OTP_LIFETIME", old); }
-        }
-
         [Fact]
         public void Register_with_the_OTP_then_Check_for_Approval_opens_the_shell_on_Home()
         {
@@ -147,16 +139,7 @@ namespace Tests
             string sent = null;
             WithOtpLifetime("1", () => sent = FillAndRegister());
             Thread.Sleep(2500);   // the countdown reaches 0 and Resend is enabled
-            Do("network off");
-            Do("type otp " + Otp(sent));
-            Assert.Contains("Please try again later", Do("tap Ok"));
-            Do("answer Ok");
-            var resend = Do("tap Resend OTP");
-            Assert.Contains("Please try again later", resend);
-            Assert.DoesNotContain("crash", resend);
-            Do("answer Ok");
-
-            Do("network on");
+            OkAndResendFailWithoutANetwork(Otp(sent));
             var resent = Do("tap Resend OTP");
             Assert.Contains("OTP Sent.", resent);
             Do("answer Ok");

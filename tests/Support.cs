@@ -36,6 +36,29 @@ namespace Tests
 
         protected static string Otp(string output) => Regex.Match(output, @"OTP (\d{6})").Groups[1].Value;
 
+        protected static void WithOtpLifetime(string seconds, Action body)
+        {
+            var old = Environment.GetEnvironmentVariable("OTP_LIFETIME");
+            Environment.SetEnvironmentVariable("OTP_LIFETIME", seconds);
+            try { body(); }
+            finally { Environment.SetEnvironmentVariable("OTP_LIFETIME", old); }
+        }
+
+        /// <summary>On an OTP screen without a network: Ok and Resend OTP each say so, crash nothing, and the network comes back.</summary>
+        protected void OkAndResendFailWithoutANetwork(string otp)
+        {
+            Do("network off");
+            Do("type otp " + otp);
+            foreach (var button in new[] { "Ok", "Resend OTP" })
+            {
+                var said = Do("tap " + button);
+                Assert.Contains("Please try again later", said);
+                Assert.DoesNotContain("crash", said);
+                Do("answer Ok");
+            }
+            Do("network on");
+        }
+
         /// <summary>Fills the Register form and taps Register, as a user does.</summary>
         protected string FillAndRegister(string name = "Asha", string mobno = "9876543210")
         {
