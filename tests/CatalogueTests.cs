@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using GARSALIX.Models;
 using GARSALIX.Views;
-using Xamarin.Forms;
 using Xunit;
 
 namespace Tests
@@ -71,9 +70,6 @@ namespace Tests
             Do("type qty 2");
             Assert.Contains("toast: Booking Done Successfully!", Do("tap Book"));
         }
-
-        // Pages that the app's own pages do not open this way, pushed as a page of the app would.
-        void Open(System.Func<Page> page) => Host.Ui.Invoke(() => Shell.Current.Navigation.PushAsync(page()));
 
         [Fact]
         public void The_zoom_page_shows_a_picture_by_its_name_and_a_left_swipe_steps_to_the_next()

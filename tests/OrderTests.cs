@@ -44,7 +44,7 @@ namespace Tests
             Assert.Contains($"2. Order no.: {first} |", Do("back"));
 
             // Custom orders are asked for as such: these were ordinary ones.
-            Host.Ui.Invoke(() => Xamarin.Forms.Shell.Current.Navigation.PushAsync(new GARSALIX.Views.Booking("C")));
+            Open(() => new GARSALIX.Views.Booking("C"));
             var custom = Do("show");
             Assert.Contains("Custom Order Booking", custom);
             Assert.Contains("No Order Details available", custom);

@@ -117,12 +117,10 @@ namespace Tests
         [InlineData(false, "Re Register", "sms to 9876543210")]
         public void Without_a_network_the_button_shows_NetConnection_and_Retry_the_form_once_it_is_back(bool verified, string button, string then)
         {
-            var sent = FillAndRegister();
             if (verified)
-            {
-                Do("type otp " + Otp(sent));
-                Do("tap Ok");
-            }
+                Register();
+            else
+                FillAndRegister();
             Do("network off");
             var offline = Do("tap " + button);
             Assert.StartsWith("No Connection\nNo Internet Connection. Please check your connection and try again.\n<Retry>", offline);

@@ -34,6 +34,9 @@ namespace Tests
             page.GetType().GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .Invoke(page, args.Length == 0 ? new object[] { null, EventArgs.Empty } : args));
 
+        // Pushes a page that the app's own pages do not open this way, as a page of the app would.
+        protected void Open(Func<Page> page) => Host.Ui.Invoke(() => Shell.Current.Navigation.PushAsync(page()));
+
         protected static string Otp(string output) => Regex.Match(output, @"OTP (\d{6})").Groups[1].Value;
 
         protected static void WithOtpLifetime(string seconds, Action body)
