@@ -13,7 +13,7 @@ using System.Runtime.CompilerServices;
 namespace GARSALIX.Views
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class Dispatch : global::Xamarin.Forms.ContentPage
+	public partial class Dispatch : ContentPage
 	{
 
 		private bool isTap;
@@ -39,20 +39,16 @@ namespace GARSALIX.Views
             {
                 fcart.IsVisible = false;
                 HttpClient httpClient = new HttpClient();
-                var currencyUri = "unid=" + App.pDeviceId;
+                var query = "unid=" + App.pDeviceId;
 
-                Uri historicalUri = new Uri(App.pUrl + "getCart.aspx?" + currencyUri);
-                string quoteService = "";
+                Uri uri = new Uri(App.pUrl + "getCart.aspx?" + query);
+                string response = await httpClient.GetStringAsync(uri);
 
+                List<Dictionary<string, object>> rows = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
 
-
-                quoteService = await httpClient.GetStringAsync(historicalUri);
-
-                List<Dictionary<string, object>> quote = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(quoteService);
-
-                short dbcolor = short.Parse(quote[0]["CNT"].ToString());
-                cart.Text = dbcolor.ToString();
-                if (dbcolor != 0)
+                short cnt = short.Parse(rows[0]["CNT"].ToString());
+                cart.Text = cnt.ToString();
+                if (cnt != 0)
                 {
 
                     fcart.IsVisible = true;
@@ -73,22 +69,18 @@ namespace GARSALIX.Views
             try
             {
                 HttpClient httpClient = new HttpClient();
-                var currencyUri = "unid=" + App.pDeviceId;
-                currencyUri += "&type=D";
-                currencyUri += "&option=summary";
-                currencyUri += "&cnd=";
+                var query = "unid=" + App.pDeviceId;
+                query += "&type=D";
+                query += "&option=summary";
+                query += "&cnd=";
 
-                Uri historicalUri = new Uri(App.pUrl + "getBooking.aspx?" + currencyUri);
-                string quoteService = "";
+                Uri uri = new Uri(App.pUrl + "getBooking.aspx?" + query);
+                string response = await httpClient.GetStringAsync(uri);
 
-
-
-                quoteService = await httpClient.GetStringAsync(historicalUri);
-
-                List<OrderDet> StockItems = JsonConvert.DeserializeObject<List<OrderDet>>(quoteService);
-                if (StockItems.LongCount() != 0)
+                List<OrderDet> orders = JsonConvert.DeserializeObject<List<OrderDet>>(response);
+                if (orders.LongCount() != 0)
                 {
-                    lstBook.ItemsSource = StockItems;
+                    lstBook.ItemsSource = orders;
                     lstBook.IsVisible = true;
                     nocart.IsVisible = false;
                 }
