@@ -111,11 +111,11 @@ namespace GARSALIX
                     result = string.Format(ic, "{0:c}", text);
                     if (dbl > 0)
                     {
-                        result = result + " Cr" + "";
+                        result = result + " Cr";
                     }
                     else
                     {
-                        result = result + " Db" + "";
+                        result = result + " Db";
                     }
                 }
                 else if (parameter.ToString() == "Num0")
