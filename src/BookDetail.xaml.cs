@@ -69,9 +69,9 @@ namespace GARSALIX.Views
 
                 List<Dictionary<string, object>> dataList = JsonConvert.DeserializeObject <List<Dictionary<string, object>>>(content);
 
-                int a = Int16.Parse(dataList[0]["CNT"].ToString());
-                cart.Text = a.ToString();
-                if (a != 0)
+                int cnt = Int16.Parse(dataList[0]["CNT"].ToString());
+                cart.Text = cnt.ToString();
+                if (cnt != 0)
                 {
                     fcart.IsVisible = true;
                 }
@@ -106,9 +106,9 @@ namespace GARSALIX.Views
 
                 if (dataList.Count != 0)
                 {
-                    OrderDet a = dataList.ElementAt(0);
-                    username.Text = a.USERNAME;
-                    billdate.Text = a.BILLDATE;
+                    OrderDet order = dataList.ElementAt(0);
+                    username.Text = order.USERNAME;
+                    billdate.Text = order.BILLDATE;
 
                 }
 

@@ -78,7 +78,6 @@ namespace GARSALIX.Views
                 myUri += "&ntype=I";
                 string result = await client.GetStringAsync(App.pUrl + "getCategory.aspx?" + myUri);
                 var o = JsonConvert.DeserializeObject<List<Tables>>(result);
-                _category = new ObservableCollection<Tables>();
                 _category = o.Where(c => c.ORD == 1).ToList();
                 lstCatg.ItemsSource = _category;
             }
@@ -96,16 +95,16 @@ namespace GARSALIX.Views
         {
             try
             {
-                List<Tables> _doctor;
+                List<Tables> categories;
                 if (!string.IsNullOrWhiteSpace(searchText))
                 {
-                    _doctor = _category.Where(c => c.CATEGORY.ToUpper().Contains(searchText.ToUpper())).ToList();
+                    categories = _category.Where(c => c.CATEGORY.ToUpper().Contains(searchText.ToUpper())).ToList();
                 }
                 else
                 {
-                    _doctor = _category.ToList();
+                    categories = _category.ToList();
                 }
-                lstCatg.ItemsSource = _doctor.ToList();
+                lstCatg.ItemsSource = categories;
             }
             catch (Exception ex)
             {

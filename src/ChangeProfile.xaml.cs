@@ -52,8 +52,8 @@ namespace GARSALIX.Views
             {
                 fcart.IsVisible = false;
                 HttpClient client = new HttpClient();
-                var v = $"unid={App.pDeviceId}";
-                string json = await client.GetStringAsync(App.pUrl + $"getCart.aspx?{v}");
+                var query = $"unid={App.pDeviceId}";
+                string json = await client.GetStringAsync(App.pUrl + $"getCart.aspx?{query}");
                 List<Dictionary<string, object>> response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
                 short CartCount = short.Parse(response[0]["CNT"].ToString());
                 cart.Text = CartCount.ToString();
@@ -76,8 +76,8 @@ namespace GARSALIX.Views
             try
             {
                 HttpClient client = new HttpClient();
-                var v = $"unid={App.pDeviceId}";
-                string json = await client.GetStringAsync(App.pUrl + $"getuser.aspx?{v}");
+                var query = $"unid={App.pDeviceId}";
+                string json = await client.GetStringAsync(App.pUrl + $"getuser.aspx?{query}");
                 List<Dictionary<string, object>> response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
                 verify = true;
                 oldno = response[0]["MOBNO"].ToString();
@@ -194,11 +194,10 @@ namespace GARSALIX.Views
         {
             try
             {
-                string json;
-                var v = $"unid={App.pDeviceId}";
-                v += $"&mobverify=1";
-                v += $"&mobno={HttpUtility.UrlEncode(mobno.Text)}";
-                json = await _client.GetStringAsync(App.pUrl + $"ResendOtp.aspx?{v}");
+                var query = $"unid={App.pDeviceId}";
+                query += "&mobverify=1";
+                query += $"&mobno={HttpUtility.UrlEncode(mobno.Text)}";
+                string json = await _client.GetStringAsync(App.pUrl + $"ResendOtp.aspx?{query}");
                 List<Dictionary<string, object>> response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
                 activityIndicator.IsRunning = false;
                 byte result = byte.Parse(response[0]["result"].ToString());
@@ -323,14 +322,14 @@ namespace GARSALIX.Views
             try
             {
                 HttpClient client = new HttpClient();
-                var v = $"unid={App.pDeviceId}";
-                v += $"&compname={HttpUtility.UrlEncode(company.Text)}";
-                v += $"&username={HttpUtility.UrlEncode(username.Text)}";
-                v += $"&mobno={HttpUtility.UrlEncode(mobno.Text)}";
-                v += $"&dob={dob.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)}";
-                string c = await client.GetStringAsync(App.pUrl + $"UpdateUser.aspx?{v}");
+                var query = $"unid={App.pDeviceId}";
+                query += $"&compname={HttpUtility.UrlEncode(company.Text)}";
+                query += $"&username={HttpUtility.UrlEncode(username.Text)}";
+                query += $"&mobno={HttpUtility.UrlEncode(mobno.Text)}";
+                query += $"&dob={dob.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)}";
+                string json = await client.GetStringAsync(App.pUrl + $"UpdateUser.aspx?{query}");
                 activityIndicator.IsRunning = false;
-                List<Dictionary<string, object>> result = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(c);
+                List<Dictionary<string, object>> result = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
                 if (result[0]["result"].ToString() == "1")
                 {
                     DependencyService.Get<IMessage>().ShortAlert("Details Saved successfully.");

@@ -184,16 +184,16 @@ namespace GARSALIX.Views
         {
             try
             {
-                var ax = (Xamarin.Forms.StackLayout)sender;
+                var layout = (Xamarin.Forms.StackLayout)sender;
 
-                var tap = ax.GestureRecognizers[0] as TapGestureRecognizer;
+                var tap = layout.GestureRecognizers[0] as TapGestureRecognizer;
 
                 byte i = 0;
 
                 // A parameter that is not a number, or is outside 0–255, leaves i at 0.
                 byte.TryParse(tap.CommandParameter.ToString(), out i);
 
-                var newsId = paymentlink[i];
+                var link = paymentlink[i];
 
                 var options = new BrowserLaunchOptions
                 {
@@ -203,7 +203,7 @@ namespace GARSALIX.Views
                     PreferredControlColor = Color.Violet
                 };
 
-                await Browser.OpenAsync(newsId, options);
+                await Browser.OpenAsync(link, options);
             }
             catch (Exception ex)
             {

@@ -85,37 +85,37 @@ namespace GARSALIX.Views
 
                 var responseString = await client.GetStringAsync(App.pUrl + "getBooking.aspx?" + sParam);
 
-                List<OrderDet> friends = JsonConvert.DeserializeObject<List<OrderDet>>(responseString);
-                lstBook.ItemsSource = friends;
+                List<OrderDet> lines = JsonConvert.DeserializeObject<List<OrderDet>>(responseString);
+                lstBook.ItemsSource = lines;
 
-                if (friends.Count != 0)
+                if (lines.Count != 0)
                 {
-                    OrderDet o = friends.ElementAt(0);
+                    OrderDet o = lines.ElementAt(0);
                     billdate.Text = o.BILLDATE;
 
-                    string h = "A/c Name : " + o.PAR_NAME;
+                    string headerText = "A/c Name : " + o.PAR_NAME;
 
                     if (!string.IsNullOrWhiteSpace(o.OF1))
                     {
-                        h = h + Environment.NewLine + "TRF : " + o.OF1;
+                        headerText = headerText + Environment.NewLine + "TRF : " + o.OF1;
                     }
 
                     if (!string.IsNullOrWhiteSpace(o.OF2))
                     {
-                        h = h + Environment.NewLine + "MARKA : " + o.OF2;
+                        headerText = headerText + Environment.NewLine + "MARKA : " + o.OF2;
                     }
 
                     if (!string.IsNullOrWhiteSpace(o.LRNO))
                     {
-                        h = h + Environment.NewLine + "LR. No. : " + o.LRNO;
+                        headerText = headerText + Environment.NewLine + "LR. No. : " + o.LRNO;
                     }
 
                     if (!string.IsNullOrWhiteSpace(o.DISPATCHDET))
                     {
-                        h = h + Environment.NewLine + "Dispatch : " + o.DISPATCHDET;
+                        headerText = headerText + Environment.NewLine + "Dispatch : " + o.DISPATCHDET;
                     }
 
-                    header.Text = h;
+                    header.Text = headerText;
                 }
             }
             catch (Exception ex)

@@ -104,13 +104,13 @@ namespace GARSALIX.Views
                         // The server text carries literal backslash-n pairs, which become real
                         // line breaks here.
                         msg = msg.Replace("\\n", Environment.NewLine);
-                        var pResu = new ShareTextRequest
+                        var shareRequest = new ShareTextRequest
                         {
                             Title = "Share " + App.pAppName,
                             Subject = "Share " + App.pAppName,
                             Text = msg
                         };
-                        await Share.RequestAsync(pResu);
+                        await Share.RequestAsync(shareRequest);
                         DependencyService.Get<IMessage>().ShortAlert("Shared Successfully");
                     }
                     catch (Exception) { DependencyService.Get<IMessage>().ShortAlert("Please try again later"); }

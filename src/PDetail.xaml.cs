@@ -120,12 +120,12 @@ namespace GARSALIX.Views
                 {
                     foreach (ProductDet p in _product)
                     {
-                        List<PrdImg> pr = new List<PrdImg>();
-                        pr.Add(new PrdImg { PRD_IMG = p.IMG, PRD_CODE = p.PRD_CODE, PRD_CODE1 = p.PRD_CODE});
-                        if (p.IMGYESNO1 != 0) { pr.Add(new PrdImg { PRD_IMG = p.IMG1, PRD_CODE = p.PRD_CODE + "_1" }); }
-                        if (p.IMGYESNO2 != 0) { pr.Add(new PrdImg { PRD_IMG = p.IMG2, PRD_CODE = p.PRD_CODE + "_2" }); }
-                        if (p.IMGYESNO3 != 0) { pr.Add(new PrdImg { PRD_IMG = p.IMG3, PRD_CODE = p.PRD_CODE + "_3" }); }
-                        p.PIMG = pr;
+                        List<PrdImg> images = new List<PrdImg>();
+                        images.Add(new PrdImg { PRD_IMG = p.IMG, PRD_CODE = p.PRD_CODE, PRD_CODE1 = p.PRD_CODE});
+                        if (p.IMGYESNO1 != 0) { images.Add(new PrdImg { PRD_IMG = p.IMG1, PRD_CODE = p.PRD_CODE + "_1" }); }
+                        if (p.IMGYESNO2 != 0) { images.Add(new PrdImg { PRD_IMG = p.IMG2, PRD_CODE = p.PRD_CODE + "_2" }); }
+                        if (p.IMGYESNO3 != 0) { images.Add(new PrdImg { PRD_IMG = p.IMG3, PRD_CODE = p.PRD_CODE + "_3" }); }
+                        p.PIMG = images;
                     }
                 }
                 catch (Exception)
@@ -139,8 +139,7 @@ namespace GARSALIX.Views
                 return;
             foreach (ProductDet v in _product.Where(c => c.PRD_CODE.ToUpper().Equals(prd_code.ToUpper())).ToList())
             {
-                var Index = _product.IndexOf(v);
-                cview.SelectedIndex = Index;
+                cview.SelectedIndex = _product.IndexOf(v);
                 this.Title = v.PRD_NAME;
                 title1.Text = v.PRD_NAME;
             }
@@ -153,7 +152,6 @@ namespace GARSALIX.Views
             ProductDet details = e.Item as ProductDet;
             this.Title = details.PRD_NAME;
             title1.Text = details.PRD_NAME;
-            App.pKey = details.PRD_CODE;
             App.pKey = details.PRD_CODE;
         }
         private void Cview_ItemAppearing(PanCardView.CardsView view, PanCardView.EventArgs.ItemAppearingEventArgs e)
@@ -391,36 +389,35 @@ namespace GARSALIX.Views
         }
         private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            var frmz = cview1.SelectedIndex;
+            var pictureIndex = cview1.SelectedIndex;
             ProductDet details = _product.ElementAt(cview.SelectedIndex);
-            List<PrdImg> pr = new List<PrdImg>();
+            List<PrdImg> images = new List<PrdImg>();
             string img = "";
-            string cde = "";
-            cde = details.PRD_CODE;
+            string code = details.PRD_CODE;
             // The picture's number is in its code (PRD_CODE + "_n"), since a missing picture leaves no place in the carousel.
-            switch (frmz == 0 ? 0 : int.Parse(details.PIMG[frmz].PRD_CODE.Substring(cde.Length + 1)))
+            switch (pictureIndex == 0 ? 0 : int.Parse(details.PIMG[pictureIndex].PRD_CODE.Substring(code.Length + 1)))
             {
                 case 1:
                     img = details.IMG1;
-                    cde = cde + "_1";
+                    code = code + "_1";
                     break;
                 case 2:
                     img = details.IMG2;
-                    cde = cde + "_2";
+                    code = code + "_2";
                     break;
                 case 3:
                     img = details.IMG3;
-                    cde = cde + "_3";
+                    code = code + "_3";
                     break;
                 default:
                     img = details.IMG;
                     break;
             }
-            pr.Add(new PrdImg { PRD_IMG = img, PRD_CODE = cde });
+            images.Add(new PrdImg { PRD_IMG = img, PRD_CODE = code });
             if (isTap)
                 return;
             this.isTap = true;
-            await Navigation.PushAsync(new ProductImg(details.PRD_CODE,details.PRD_NAME, pr));
+            await Navigation.PushAsync(new ProductImg(details.PRD_CODE,details.PRD_NAME, images));
             this.isTap = false;
         }
         private async void Cart_Clicked(object sender, EventArgs e)

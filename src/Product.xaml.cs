@@ -54,10 +54,10 @@ namespace GARSALIX.Views
             {
                 fcart.IsVisible = false;
                 var client = new HttpClient();
-                string wcf = "unid=" + App.pDeviceId;
-                var content = await client.GetStringAsync(App.pUrl + "getCart.aspx?" + wcf);
-                var cart1 = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);
-                Int16 cnt = Int16.Parse(cart1[0]["CNT"].ToString());
+                string query = "unid=" + App.pDeviceId;
+                var content = await client.GetStringAsync(App.pUrl + "getCart.aspx?" + query);
+                var rows = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);
+                Int16 cnt = Int16.Parse(rows[0]["CNT"].ToString());
                 if (cnt != 0)
                 {
                     cart.Text = cnt.ToString();
@@ -81,8 +81,8 @@ namespace GARSALIX.Views
             {
                 if (lstProduct.ItemsSource != null)
                 {
-                    var c1 = _product.Where(c => c.PRD_CODE == App.pKey).ElementAt(0);
-                    lstProduct.ScrollTo(c1, ScrollToPosition.MakeVisible, false);
+                    var selected = _product.Where(c => c.PRD_CODE == App.pKey).ElementAt(0);
+                    lstProduct.ScrollTo(selected, ScrollToPosition.MakeVisible, false);
                 }
             }
             base.OnAppearing();
@@ -92,29 +92,29 @@ namespace GARSALIX.Views
             try
             {
                 var client = new HttpClient();
-                string wcf = "unid=" + App.pDeviceId;
-                wcf += "&ntype=" + cType;
-                wcf += "&subcatg=" + cCode.ToString();
-                var content = await client.GetStringAsync(App.pUrl + "getPrdList.aspx?" + wcf);
+                string query = "unid=" + App.pDeviceId;
+                query += "&ntype=" + cType;
+                query += "&subcatg=" + cCode;
+                var content = await client.GetStringAsync(App.pUrl + "getPrdList.aspx?" + query);
                 var products = JsonConvert.DeserializeObject<List<ProductDet>>(content);
                 _product = new ObservableCollection<ProductDet>(products);
                 foreach (var item in _product)
                 {
-                    List<PrdImg> clsI = new List<PrdImg>();
-                    clsI.Add(new PrdImg { PRD_IMG = item.IMG, PRD_CODE = item.PRD_CODE, PRD_CODE1 = item.PRD_CODE });
+                    List<PrdImg> images = new List<PrdImg>();
+                    images.Add(new PrdImg { PRD_IMG = item.IMG, PRD_CODE = item.PRD_CODE, PRD_CODE1 = item.PRD_CODE });
                     if (item.IMGYESNO1 != 0)
                     {
-                        clsI.Add(new PrdImg { PRD_IMG = item.IMG1, PRD_CODE = item.PRD_CODE + "_1" });
+                        images.Add(new PrdImg { PRD_IMG = item.IMG1, PRD_CODE = item.PRD_CODE + "_1" });
                     }
                     if (item.IMGYESNO2 != 0)
                     {
-                        clsI.Add(new PrdImg { PRD_IMG = item.IMG2, PRD_CODE = item.PRD_CODE + "_2" });
+                        images.Add(new PrdImg { PRD_IMG = item.IMG2, PRD_CODE = item.PRD_CODE + "_2" });
                     }
                     if (item.IMGYESNO3 != 0)
                     {
-                        clsI.Add(new PrdImg { PRD_IMG = item.IMG3, PRD_CODE = item.PRD_CODE + "_3" });
+                        images.Add(new PrdImg { PRD_IMG = item.IMG3, PRD_CODE = item.PRD_CODE + "_3" });
                     }
-                    item.PIMG = clsI;
+                    item.PIMG = images;
                 }
                 lstProduct.ItemsSource = products;
             }
@@ -133,20 +133,20 @@ namespace GARSALIX.Views
         {
             try
             {
-                List<ProductDet> clsb;
+                List<ProductDet> found;
                 if (!string.IsNullOrWhiteSpace(searchText))
                 {
-                    clsb = new List<ProductDet>(_product.Where(c => c.PRD_NAME.ToUpper().Contains(searchText.ToUpper())));
+                    found = new List<ProductDet>(_product.Where(c => c.PRD_NAME.ToUpper().Contains(searchText.ToUpper())));
                 }
                 else
                 {
-                    clsb = new List<ProductDet>(_product);
+                    found = new List<ProductDet>(_product);
                 }
-                lstProduct.ItemsSource = new List<ProductDet>(clsb);
+                lstProduct.ItemsSource = found;
             }
             catch (Exception ex)
             {
-                await this.DisplayAlert(App.pTitle, ex.Message.ToString(), "Ok");
+                await this.DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
         }
 
@@ -156,9 +156,9 @@ namespace GARSALIX.Views
             if (isTap)
                 return;
             isTap = true;
-            var item1 = e.Item as ProductDet;
-            App.pKey = item1.PRD_CODE;
-            await Shell.Current.Navigation.PushAsync(new PDetail(item1.PRD_CODE,item1.PRD_NAME,cCode,_product));
+            var product = e.Item as ProductDet;
+            App.pKey = product.PRD_CODE;
+            await Shell.Current.Navigation.PushAsync(new PDetail(product.PRD_CODE,product.PRD_NAME,cCode,_product));
             isTap = false;
         }
 
@@ -197,7 +197,7 @@ namespace GARSALIX.Views
             if (isTap)
                 return;
             isTap = true;
-            Application.Current.MainPage = (new AppShell());
+            Application.Current.MainPage = new AppShell();
             isTap = false;
         }
     }

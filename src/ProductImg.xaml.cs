@@ -15,7 +15,7 @@ namespace GARSALIX.Views
     {
         bool isTap = false;
         string prd_code, prd_name;
-        List<PrdImg> img1;
+        List<PrdImg> images;
         int cIndex;
         HttpClient _client = new HttpClient();
         public ProductImg()
@@ -29,7 +29,7 @@ namespace GARSALIX.Views
             prd_name = rPrd_name;
             Title = prd_name;
             title1.Text = prd_name;
-            img1 = rImg;
+            images = rImg;
             GetProduct();
 
         }
@@ -40,7 +40,7 @@ namespace GARSALIX.Views
             prd_name = rPrd_name;
             Title = prd_name;
             title1.Text = prd_name;
-            img1 = new List<PrdImg> { new PrdImg { PRD_IMG = rimgName, PRD_CODE = rPrd_code } };
+            images = new List<PrdImg> { new PrdImg { PRD_IMG = rimgName, PRD_CODE = rPrd_code } };
             GetProduct();
 
         }
@@ -48,8 +48,8 @@ namespace GARSALIX.Views
         {
             #region CarouselView
             // Every photo in the list becomes one carousel page.
-            cview.ItemsSource = img1;
-            cIndex = img1.Count;
+            cview.ItemsSource = images;
+            cIndex = images.Count;
             #endregion
         }
 

@@ -34,9 +34,9 @@ namespace GARSALIX.Views
 
                 HttpClient httpClient = new HttpClient();
 
-                string REQUEST_PARAMETERS = "unid=" + App.pDeviceId;
+                string query = "unid=" + App.pDeviceId;
 
-                var uri = new Uri(string.Format(App.pUrl + "getCart.aspx?" + REQUEST_PARAMETERS));
+                var uri = new Uri(App.pUrl + "getCart.aspx?" + query);
                 var response = await httpClient.GetStringAsync(uri);
 
                 var cnt = short.Parse(JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response)[0]["CNT"].ToString());
@@ -74,11 +74,11 @@ namespace GARSALIX.Views
 
                 HttpClient httpClient = new HttpClient();
 
-                string REQUEST_PARAMETERS = "unid=" + App.pDeviceId;
-                REQUEST_PARAMETERS += "&type=M";
-                REQUEST_PARAMETERS += "&cnd=" + Uri.EscapeDataString(searchText.Text);
+                string query = "unid=" + App.pDeviceId;
+                query += "&type=M";
+                query += "&cnd=" + Uri.EscapeDataString(searchText.Text);
 
-                var uri = new Uri(string.Format(App.pUrl + "Miscsearch.aspx?" + REQUEST_PARAMETERS));
+                var uri = new Uri(App.pUrl + "Miscsearch.aspx?" + query);
                 var response = await httpClient.GetStringAsync(uri);
 
                 List<ProductDet> productDet= JsonConvert.DeserializeObject<List<ProductDet>>(response);
@@ -90,7 +90,7 @@ namespace GARSALIX.Views
                 }
                 else {
 
-                    List<ProductDetGrp> grp = new List<ProductDetGrp>();
+                    List<ProductDetGrp> groups = new List<ProductDetGrp>();
 
                     if (productDet.Count != 0)
                     {
@@ -100,9 +100,9 @@ namespace GARSALIX.Views
                         {
                             p.Add(p1);
                         }
-                        grp.Add(p);
+                        groups.Add(p);
                     }
-                    lstProduct.ItemsSource = grp;
+                    lstProduct.ItemsSource = groups;
 
                     lstProduct.IsVisible = true;
                     nodet.IsVisible = false;
@@ -136,11 +136,11 @@ namespace GARSALIX.Views
 
             isTap = true;
 
-            var tr = e.Item as ProductDet;
+            var tapped = e.Item as ProductDet;
 
-            var pdets = (lstProduct.ItemsSource as List<ProductDetGrp>).ElementAt(0).detail;
+            var products = (lstProduct.ItemsSource as List<ProductDetGrp>).ElementAt(0).detail;
 
-            foreach (var p1 in pdets)
+            foreach (var p1 in products)
             {
                 var listImg = new List<PrdImg>();
 
@@ -181,9 +181,9 @@ namespace GARSALIX.Views
                 p1.PIMG = listImg;
             }
 
-            var p = new PDetail(tr.PRD_CODE, tr.PRD_NAME, tr.SUBCATG, pdets, false, "");
+            var page = new PDetail(tapped.PRD_CODE, tapped.PRD_NAME, tapped.SUBCATG, products, false, "");
 
-            await Shell.Current.Navigation.PushAsync(p,false);
+            await Shell.Current.Navigation.PushAsync(page,false);
             
             isTap = false;
         }
