@@ -29,7 +29,7 @@ namespace Tests
         // The page a user sees now: the Shell's shown page, else the tab shown before signing in.
         protected Page Shown() => Host.Ui.Invoke(() => Shell.Current?.CurrentPage ?? ((TabbedPage)Application.Current.MainPage).CurrentPage);
 
-        // Calls a page's handler on the UI thread, as its button would (the first commit hides some of them).
+        // Calls a page's handler on the UI thread, as its button would (some of those buttons are hidden).
         protected void Call(object page, string handler, params object[] args) => Host.Ui.Invoke(() =>
             page.GetType().GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .Invoke(page, args.Length == 0 ? new object[] { null, EventArgs.Empty } : args));
