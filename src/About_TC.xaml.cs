@@ -43,10 +43,10 @@ namespace GARSALIX.Views
                 List<Dictionary<string, object>> list = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
                 // Int16.Parse throws above 32767, and an empty list throws on [0]; both end in the
                 // catch with the badge hidden.
-                int cnt = Int16.Parse(list[0]["CNT"].ToString());
-                if (cnt != 0)
+                int CNT = Int16.Parse(list[0]["CNT"].ToString());
+                if (CNT != 0)
                 {
-                    cart.Text = cnt.ToString();
+                    cart.Text = CNT.ToString();
                     fcart.IsVisible = true;
 
                 }

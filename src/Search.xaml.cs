@@ -34,9 +34,9 @@ namespace GARSALIX.Views
 
                 HttpClient httpClient = new HttpClient();
 
-                string query = "unid=" + App.pDeviceId;
+                string REQUEST_PARAMETERS = "unid=" + App.pDeviceId;
 
-                var uri = new Uri(App.pUrl + "getCart.aspx?" + query);
+                var uri = new Uri(App.pUrl + "getCart.aspx?" + REQUEST_PARAMETERS);
                 var response = await httpClient.GetStringAsync(uri);
 
                 var cnt = short.Parse(JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response)[0]["CNT"].ToString());
@@ -74,11 +74,11 @@ namespace GARSALIX.Views
 
                 HttpClient httpClient = new HttpClient();
 
-                string query = "unid=" + App.pDeviceId;
-                query += "&type=M";
-                query += "&cnd=" + Uri.EscapeDataString(searchText.Text);
+                string REQUEST_PARAMETERS = "unid=" + App.pDeviceId;
+                REQUEST_PARAMETERS += "&type=M";
+                REQUEST_PARAMETERS += "&cnd=" + Uri.EscapeDataString(searchText.Text);
 
-                var uri = new Uri(App.pUrl + "Miscsearch.aspx?" + query);
+                var uri = new Uri(App.pUrl + "Miscsearch.aspx?" + REQUEST_PARAMETERS);
                 var response = await httpClient.GetStringAsync(uri);
 
                 List<ProductDet> productDet= JsonConvert.DeserializeObject<List<ProductDet>>(response);
@@ -90,7 +90,7 @@ namespace GARSALIX.Views
                 }
                 else {
 
-                    List<ProductDetGrp> groups = new List<ProductDetGrp>();
+                    List<ProductDetGrp> grp = new List<ProductDetGrp>();
 
                     if (productDet.Count != 0)
                     {
@@ -100,9 +100,9 @@ namespace GARSALIX.Views
                         {
                             p.Add(p1);
                         }
-                        groups.Add(p);
+                        grp.Add(p);
                     }
-                    lstProduct.ItemsSource = groups;
+                    lstProduct.ItemsSource = grp;
 
                     lstProduct.IsVisible = true;
                     nodet.IsVisible = false;
